@@ -9,11 +9,31 @@ namespace CommonData
         Miss = 2,       // 결석
         AttendanceWait = 11,    // 출석 미검증
         MissWait = 12,          // 결석 미검증
+
+        None = Unknown,
+        NONE = Unknown,
+        CHECK_NONE = Unknown,
+        UnChecked = Unknown,
+        GotoSchool = AttendanceWait,
+        CHECK_GO_SCHOOL = AttendanceWait,
+        TeacherOK = Attendance,
+        Checked = Attendance,
+        TeacherChecked = Attendance,
+        CHECK_ARRIVE_SCHOOL = Attendance,
+        NotHere = Miss,
+        TeacherNotHere = Miss,
+        CHECK_UNENNROLL_SCHOOL = Miss,
+        Absence = MissWait,
+        CHECK_ATTENDANCE = MissWait,
+        ParentOK = 3,
     }
 
     public enum ErrorType
     {
         OK = 0,
+        Success = OK,
+        SUCCESS = OK,
+        None = OK,
         WrongID = -1,
         WrongPassword = -2,
         EmailAccountOnly = -3,
@@ -27,6 +47,12 @@ namespace CommonData
         NoPermission = -99,
         
         Unknown = -999,
+    }
+
+    public enum AccountType
+    {
+        NORMAL = 0,     // 학부모
+        TEACHER = 1,    // 선생님
     }
 
     public enum PictureType
