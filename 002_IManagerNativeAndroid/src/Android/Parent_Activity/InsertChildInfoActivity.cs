@@ -11,7 +11,6 @@ using CommonData;
 using CommonData.Data;
 using Java.IO;
 using System;
-using IManager_Native.Droid.Common_Activity;
 using Android;
 using Android.Support.V4.App;
 using Android.Support.V4.Content;

@@ -9,8 +9,6 @@ using Android.Widget;
 using Bumptech.Glide;
 using Bumptech.Glide.Request;
 using Com.Airbnb.Lottie;
-using Xamarin.Forms;
-using Xamarin.Forms.Platform.Android;
 
 
 namespace IManager_Native.Droid.CommonActivity

@@ -22,26 +22,6 @@ using static Android.Views.ViewGroup;
 using IManager_Native.Data;
 using IManager_Native.Droid.CustomLayout.CustomLayoutUtill;
 using IManager_Native.Droid.DialogActivity;
-using IManager_Native.Droid.LocalDataBase.DatabaseName;
-using IManager_Native.Droid.LocalDataBase.DatabaseUtill;
-using IManager_Native.Droid.ServerAPIControllerUtill;
-using IManager_Native.Droid.TeacherActivity;
-using IManager_Native.Droid.TeacherActivity.TeacherCarCheckingActivity;
-using IManager_Native.Droid.TeacherActivity.TeacherCheckChildActivity;
-using IManager_Native.Droid.TeacherActivity.TeacherComplainActivity;
-using IManager_Native.Droid.TeacherActivity.TeacherCommonActivity;
-using IManager_Native.Droid.TeacherActivity.TeacherCommuteActivity;
-using IManager_Native.Droid.TeacherActivity.TeacherDriveCheckActivity;
-using IManager_Native.Droid.TeacherActivity.TeacherHealthCheckActivity;
-using IManager_Native.Droid.TeacherActivity.TeacherHomeroomActivity;
-using IManager_Native.Droid.TeacherActivity.TeacherMessageActivity;
-using IManager_Native.Droid.TeacherActivity.TeacherMyInfoActivity;
-using IManager_Native.Droid.TeacherActivity.TeacherNoticeActivity;
-using IManager_Native.Droid.TeacherActivity.TeacherPickUpActivity;
-using IManager_Native.Droid.TeacherActivity.TeacherPopUpNoticeActivity;
-using IManager_Native.Droid.TeacherActivity.TeacherPrincipalGreetingActivity;
-using IManager_Native.Droid.TeacherActivity.TeacherRemainActivity;
-using IManager_Native.Droid.TeacherActivity.TeacherUsedItemActivity;
 
 
 namespace IManager_Native.Droid.DialogActivity

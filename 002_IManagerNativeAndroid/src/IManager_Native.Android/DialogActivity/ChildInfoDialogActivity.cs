@@ -23,7 +23,6 @@ using static Android.Views.ViewGroup;
 
 using IManager_Native.Data;
 using IManager_Native.Droid.CustomLayout.CustomLayoutUtill;
-using IManager_Native.Droid.ServerAPIControllerUtill;
 
 namespace IManager_Native.Droid.DialogActivity
 {

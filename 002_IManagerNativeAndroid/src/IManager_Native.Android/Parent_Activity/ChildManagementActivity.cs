@@ -232,7 +232,7 @@ namespace IManager_Native.Droid.Parent_Activity
             if (taskResult.Result == CommonData.ErrorType.SUCCESS)
             {
                 IsUpdateMainData = true;
-                ListChildData = new List<MobileChildData>();
+                ListChildData.Clear();
 
                 foreach (Child tempChild in taskResult.ListChild)
                 {

@@ -121,6 +121,8 @@ namespace IManager_Native.Droid.CommonActivity
             ButtonCheckPin.Click += ButtonCheckPin_Click;
             ButtonCheckProvision.Click += ButtonCheckProvision_Click;
             ButtonShowMeTheProvision.Click += ButtonShowMeTheProvision_Click;
+            ButtonParent.Click += (sender, e) => CheckIDType(sender, e, "P");
+            ButtonTeaCher.Click += (sender, e) => CheckIDType(sender, e, "T");
         }
         void CheckPasswordLanth(object sender, TextChangedEventArgs e, string type)
         {

@@ -18,11 +18,8 @@ using Bumptech.Glide;
 using CommonData.Packet;
 using IManager_Native.Droid.DialogActivity;
 using IManager_Native.Droid.Utill;
-using IManager_Native.View;
-using IManager_Native.ViewModeli;
 using Java.IO;
 using CommonData;
-using Plugin.CurrentActivity;
 using System.Threading.Tasks;
 using IManager_Native.Manager;
 

@@ -1,7 +1,6 @@
 using Android.Content;
 using Android.Graphics;
 using Android.Media;
-using Android.Telephony;
 using Android.Text;
 using Android.Views;
 

@@ -11,8 +11,9 @@ namespace IManager_Native.Droid.Utill
     {
         public async static Task<PAS_LOGIN_ACK> Login(string id, string password)
         {
-            string strIp = "server.example";
-            int nPort = 10109;
+            Uri server = new Uri(IManager_Native.Manager.PacketManager.Server);
+            string strIp = server.Host;
+            int nPort = server.Port;
             string url = $"http://{strIp}:{nPort}/ON_{CommonData.Utill.Enum.ReqPacketList.PAS_LOGIN_REQ}.aspx";
             Square.OkHttp3.OkHttpClient client = new Square.OkHttp3.OkHttpClient();
             Org.Json.JSONObject json = new Org.Json.JSONObject();

@@ -10,15 +10,6 @@ using Java.Lang;
 
 namespace IManager_Native.Droid.Utill
 {
-    public enum Mode
-    {
-        Default = 0,
-        AddChild = 1,
-        InsertChild = 2,
-        ChildManager = 3,
-        TeacherMain = 4,
-    }
-
     public class GlideImageLoadManager : Object, Bumptech.Glide.Request.IRequestListener
     {
         public ImageView ImageViewTarget { get; set; }

@@ -23,13 +23,9 @@ namespace IManager_Native.Droid.Parent_Activity
     using CommonData.Packet;
     using Com.Airbnb.Lottie;
     using Java.Lang;
-    using IManager_Native.CustomControl;
     using IManager_Native.Data;
     using IManager_Native.Droid.CustomLayout.CustomLayoutUtill;
-    using IManager_Native.Droid.CustomView;
     using IManager_Native.Droid.DialogActivity;
-    using IManager_Native.Droid.Menu_Activity;
-    using IManager_Native.Droid.ParentMenu_Activity;
     using IManager_Native.Droid.Parent_Activity.ParentMainActivityResources;
     using IManager_Native.Droid.Utill;
     using IManager_Native.Manager;
@@ -463,7 +459,7 @@ namespace IManager_Native.Droid.Parent_Activity
                     string data = contentOne.Find(t => t.Contains(target.ChildData.Name));
                     if (!string.IsNullOrEmpty(data))
                     {
-                        alergyIndex = contentOne.FindIndex(t => t.Contains(target.ChildData.Name));
+                        alergyIndex = ListChildData.IndexOf(target);
                         if (ListChildData[alergyIndex].ChildData.TodayState == ChildCheckState.Absence)
                         {
                             ListChildData[alergyIndex].ChildData.TodayState = ChildCheckState.ParentOK;
