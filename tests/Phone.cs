@@ -1,0 +1,46 @@
+using System;
+using System.IO;
+using IManager.Device;
+using IManager.Server;
+using Xunit;
+
+namespace IManager.Tests
+{
+    /// <summary>
+    /// The device console in-process against a fresh server stand-in, as a user types its commands.
+    /// IMANAGER_SERVER is process-wide, so every test that uses it runs in the "Server" collection.
+    /// </summary>
+    public sealed class Phone : IDisposable
+    {
+        public ServerHost Server { get; } = ServerHost.Start();
+        public string DataDir { get; } = Path.Combine(Path.GetTempPath(), "imanager-" + Guid.NewGuid().ToString("N"));
+
+        public Phone() => Environment.SetEnvironmentVariable("IMANAGER_SERVER", Server.Address);
+
+        /// <summary>Starts the app with this data folder, types the commands, returns all it printed.</summary>
+        public string Run(params string[] commands)
+        {
+            var output = new StringWriter();
+            int code = DeviceConsole.Start(new StringReader(string.Join("\n", commands)), output, DataDir);
+            Assert.True(code == 0, output.ToString());
+            return output.ToString();
+        }
+
+        /// <summary>Intro, then the login of an account (auto-login ticked or not).</summary>
+        public static string[] LogIn(string id, string password = "parent123", bool auto = false) => new[]
+        {
+            "wait 3",
+            "type login_EditTextID " + id,
+            "type join_EditTextPassword " + password,
+            auto ? "tap login_ButtonAutoLogin" : "",
+            "tap login_ButtonLoginStart",
+            "wait 3",
+        };
+
+        public void Dispose()
+        {
+            Server.Dispose();
+            if (Directory.Exists(DataDir)) Directory.Delete(DataDir, true);
+        }
+    }
+}
