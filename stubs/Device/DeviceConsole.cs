@@ -152,8 +152,8 @@ namespace IManager.Device
             output.WriteLine(AndroidHost.TopActivity?.GetType().Name ?? "(no activity)");
             foreach (View view in AndroidHost.ShownViews()) output.WriteLine("  " + AndroidHost.Describe(view));
             foreach (Dialog dialog in AndroidHost.ShownDialogs()) output.WriteLine("dialog: " + AndroidHost.Describe(dialog));
-            foreach (string toast in AndroidHost.TakeToasts()) output.WriteLine("toast: " + toast);
-            foreach (string notification in AndroidHost.TakeNotifications()) output.WriteLine("notification: " + notification);
+            foreach (string toast in AndroidHost.TakeToasts()) output.WriteLine("toast: " + toast.Replace("\n", "\\n"));
+            foreach (string notification in AndroidHost.TakeNotifications()) output.WriteLine("notification: " + notification.Replace("\n", "\\n"));
             foreach (string intent in AndroidHost.TakeSentIntents()) output.WriteLine("intent: " + intent);
         }
 
