@@ -145,15 +145,16 @@ namespace Android.App
         public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(intent);
     }
 
-    /// <summary>A posted notification; the device shows "title | text" (and its picture's size).</summary>
+    /// <summary>A posted notification; the device shows "title | text" (and its inbox lines or its picture's size).</summary>
     public sealed class Notification : Java.Lang.Object
     {
         internal string Title, Text, ChannelId;
         internal Android.Graphics.Bitmap Picture;
         internal bool HasPictureStyle;
+        internal List<string> Lines;
 
         public override string ToString()
-            => $"{Title} | {Text}".Replace("\r", "").Replace("\n", "\\n") + (HasPictureStyle ? (Picture == null ? " | no picture" : $" | picture {Picture.Width}x{Picture.Height}") : "");
+            => $"{Title} | {Text}{(Lines == null ? "" : " | lines: " + string.Join(" / ", Lines))}".Replace("\r", "").Replace("\n", "\\n") + (HasPictureStyle ? (Picture == null ? " | no picture" : $" | picture {Picture.Width}x{Picture.Height}") : "");
 
         public sealed class Builder : Java.Lang.Object
         {

@@ -75,9 +75,10 @@ namespace Android.Support.V4.App
 
         public class InboxStyle : Style
         {
+            readonly List<string> lines = new List<string>();
             public InboxStyle SetBigContentTitle(string title) => this;
-            public InboxStyle AddLine(string line) => this;
-            internal override void Apply(Notification n) { }
+            public InboxStyle AddLine(string line) { lines.Add(line); return this; }
+            internal override void Apply(Notification n) { n.Lines = lines; }
         }
 
         public interface IExtender { }
