@@ -1,5 +1,6 @@
 // Stand-in for the Java.Lang, Java.IO and Java.Net bindings of Mono.Android and for Android.Runtime:
-// the Java base object, Java exceptions, JavaSystem, java.io.File, java.net.URL (served by HttpClient),
+// the Java base object, Java exceptions, JavaSystem, java.io.File, java.net.URL (served by HttpClient,
+// reaching this machine only),
 // and the attributes a Xamarin.Android app carries.
 using System;
 using System.IO;
@@ -95,6 +96,16 @@ namespace Java.Net
         public override string ToString() => uri.ToString();
     }
 
+    /// <summary>The phone here reaches this machine only: a call to any other host fails as with no network.</summary>
+    internal sealed class ThisMachineOnly : DelegatingHandler
+    {
+        public ThisMachineOnly() : base(new HttpClientHandler()) { }
+
+        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, System.Threading.CancellationToken cancellationToken)
+            => request.RequestUri.IsLoopback ? base.SendAsync(request, cancellationToken)
+                : Task.FromException<HttpResponseMessage>(new HttpRequestException($"Unable to resolve host \"{request.RequestUri.Host}\""));
+    }
+
     public class MalformedURLException : Java.IO.IOException
     {
         public MalformedURLException(string message) : base(message) { }
@@ -102,7 +113,7 @@ namespace Java.Net
 
     public class URLConnection : Java.Lang.Object
     {
-        internal static readonly HttpClient Http = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+        internal static readonly HttpClient Http = new HttpClient(new ThisMachineOnly()) { Timeout = TimeSpan.FromSeconds(30) };
         readonly System.Uri uri;
         internal URLConnection(System.Uri uri) { this.uri = uri; }
 

@@ -8,7 +8,7 @@ namespace Square.OkHttp3
 {
     public class OkHttpClient : Java.Lang.Object
     {
-        internal static readonly HttpClient Http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+        internal static readonly HttpClient Http = new HttpClient(new Java.Net.ThisMachineOnly()) { Timeout = TimeSpan.FromSeconds(10) };
         public ICall NewCall(Request request) => new Call(request);
 
         sealed class Call : Java.Lang.Object, ICall
