@@ -108,6 +108,7 @@ namespace IManager.Tests
         public void ParentMainWithSeveralChildrenPagesMarksEachAndClosesOnSecondBack()
         {
             using var phone = new Phone();
+            phone.Server.State.Children[2].AcademyUid = 2;   // 이구름 goes to 달님어린이집
             string[] s = Screens(phone, "mom2@imanager.test", "screen", Pager + "1", "screen",
                 "tap ButtonGotoSchool", "tap ButtonOK", "wait 0.5", Pager + "0", "tap ButtonNotGotoSchool", "screen", "tap ButtonOK", "wait 0.5",
                 "back", "screen", "back");
@@ -115,7 +116,8 @@ namespace IManager.Tests
             Assert.Contains("TextViewChildNameTitle TextView \"이바다\"", s[1]);
             Assert.Equal(3, s[1].Split("CircleViewUtill").Length);
             Assert.Contains("TextViewChildNameTitle TextView \"이구름\"", s[2]);
-            Assert.Contains("TextViewBus TextView \"서울 12가 3456 | 정기사기사님\"\n  ButtonCallBus Button \"전화\"\n  RelativeLayoutDirectorParent RelativeLayout\n  - LinearLayout\n  TextViewTeacher TextView \"한햇님 | 02.1234.5678\"", s[2]);
+            Assert.Contains("TextViewBus TextView \"서울 12가 3456 | 정기사기사님\"", s[1]);
+            Assert.Contains("TextViewBus TextView \"경기 34나 5678 | 강기사기사님\"\n  ButtonCallBus Button \"전화\"\n  RelativeLayoutDirectorParent RelativeLayout\n  - LinearLayout\n  TextViewTeacher TextView \"오달님 | 031.876.5432\"", s[2]);
             Assert.Contains("TextViewTitle TextView \"아이결석\"", s[3]);
             Assert.Contains("TextViewChildNameTitle TextView \"이바다\"", s[4]);
             Assert.Contains("TextViewUpdate TextView \"결석\"", s[4]);

@@ -31,7 +31,7 @@ namespace IManager.Server
 
     public class ChildRecord
     {
-        public int ChildUid, ParentUid;
+        public int ChildUid, ParentUid, AcademyUid;   // a child belongs to the academy it was registered in
         public string Name, PictureUri;
         public DateTime Birth;
         public ChildCheckState State;
@@ -166,7 +166,7 @@ namespace IManager.Server
 
             if (child == null)
             {
-                child = new ChildRecord { ChildUid = Children.Select(c => c.ChildUid).DefaultIfEmpty(0).Max() + 1, ParentUid = user.UserUid };
+                child = new ChildRecord { ChildUid = Children.Select(c => c.ChildUid).DefaultIfEmpty(0).Max() + 1, ParentUid = user.UserUid, AcademyUid = user.AcademyUid };
                 Children.Add(child);
             }
             child.Name = string.IsNullOrEmpty(req.Name) ? child.Name : req.Name;
@@ -178,7 +178,7 @@ namespace IManager.Server
         Child Filled(ChildRecord c)
         {
             AccountRecord parent = User(c.ParentUid);
-            AcademyRecord academy = AcademyOf(parent.AcademyUid);
+            AcademyRecord academy = AcademyOf(c.AcademyUid);
             return new Child
             {
                 ChildUid = c.ChildUid,
@@ -206,8 +206,8 @@ namespace IManager.Server
             return ack;
         }
 
-        /// <summary>The children of an academy's class: those whose parent belongs to it (one class an academy).</summary>
-        IEnumerable<ChildRecord> ClassOf(int academyUid) => Children.Where(c => User(c.ParentUid)?.AcademyUid == academyUid);
+        /// <summary>The children of an academy's class (one class an academy).</summary>
+        IEnumerable<ChildRecord> ClassOf(int academyUid) => Children.Where(c => c.AcademyUid == academyUid);
 
         public object GetClassChild(PAS_GET_CLASS_CHILD_REQ req)
         {
@@ -232,7 +232,7 @@ namespace IManager.Server
                 ChildRecord child = Children.FirstOrDefault(c => c.ChildUid == check.ChildUid);
                 if (child == null) result = ErrorType.InvalidChildUid;
                 else if (!allowed.Contains(check.ChildCheckState)) result = ErrorType.NoPermission;
-                else if (teacher ? User(child.ParentUid)?.AcademyUid != user.AcademyUid : child.ParentUid != user.UserUid) result = ErrorType.NoPermission;
+                else if (teacher ? child.AcademyUid != user.AcademyUid : child.ParentUid != user.UserUid) result = ErrorType.NoPermission;
             }
             if (result == ErrorType.OK)
                 foreach (ChildCheck check in checks)
