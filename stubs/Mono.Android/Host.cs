@@ -18,7 +18,7 @@
 //   AndroidHost.ShownViews()                     the views the user sees on the top activity,
 //        in tree order: Visible up the tree, not translated off the screen, a ViewPager's current page only.
 //   AndroidHost.IdName(view) / Describe(view)    the "@+id/" name; one screen line (id, type, text /
-//        image source / animation / web text).
+//        image source / animation / web text, then the background set from code).
 //   AndroidHost.ShownDialogs() / Describe(dialog) dialogs shown over the top activity (ProgressDialog message).
 //   AndroidHost.TakeToasts() / TakeNotifications() / TakeSentIntents()   what was shown or sent since the last call.
 //   AndroidHost.PickerRequest / Pick(path)       the open picture chooser ("image/*"); Pick answers it with a
@@ -200,7 +200,7 @@ namespace Android.App
                 WebView w => w.Html == null ? "" : Quote(System.Net.WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(w.Html, "<[^>]*>", " "), @"\s+", " ").Trim())),
                 _ => ""
             };
-            return $"{IdName(v) ?? "-"} {v.GetType().Name} {what}".TrimEnd();
+            return $"{IdName(v) ?? "-"} {v.GetType().Name} {what}".TrimEnd() + (v.Background == null ? "" : " background " + v.Background);
         }
 
         public static string Describe(Dialog d) => $"{d.GetType().Name} {Quote(d.Message)}".TrimEnd();

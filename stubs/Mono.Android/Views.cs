@@ -44,7 +44,7 @@ namespace Android.Views
     public class View : Java.Lang.Object
     {
         public const int NoId = -1;
-        internal string XmlId;
+        internal string XmlId, Background;
         IOnKeyListener keyListener;
 
         public View(Context context) { Context = context; }
@@ -77,8 +77,8 @@ namespace Android.Views
 
         public bool RequestFocus() => Focusable && Visibility == ViewStates.Visible;
         public void SetPadding(int left, int top, int right, int bottom) { }
-        /// <summary>The drawable must be shipped; nothing is drawn on the stand-in.</summary>
-        public void SetBackgroundResource(int resid) { if (resid != 0) Drawables.Name(resid); }
+        /// <summary>The drawable must be shipped; the screen names it as the view's background.</summary>
+        public void SetBackgroundResource(int resid) { Background = resid == 0 ? null : Drawables.Name(resid); }
         public ViewPropertyAnimator Animate() => new ViewPropertyAnimator(this);
         public void StartAnimation(Animation animation) { }
         protected virtual void OnDraw(Canvas canvas) { }
