@@ -29,7 +29,7 @@ namespace IManager.Tests
         /// <summary>Intro, then the login of an account (auto-login ticked or not).</summary>
         public static string[] LogIn(string id, string password = "parent123", bool auto = false) => new[]
         {
-            "wait 3",
+            "wait 4",
             "type login_EditTextID " + id,
             "type join_EditTextPassword " + password,
             auto ? "tap login_ButtonAutoLogin" : "",
