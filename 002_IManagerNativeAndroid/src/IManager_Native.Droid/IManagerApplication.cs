@@ -84,51 +84,14 @@ namespace IManager_Native.Droid
         /// </summary>
         public void ShowNoticifation(string title, string body)
         {
-            try
+            var style = new Android.Support.V4.App.NotificationCompat.InboxStyle();
+            style.SetBigContentTitle(title);
+            foreach (string line in (body ?? "").Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None))
             {
-                var pendingIntent = IntroPendingIntent();
-                var notificationManager = (NotificationManager)GetSystemService(Context.NotificationService);
-
-                if ((int)Build.VERSION.SdkInt >= 21)
-                {
-                    var notificationBuilder = new Android.Support.V4.App.NotificationCompat.Builder(this)
-                        .SetSmallIcon(Resource.Drawable.custom_small_21)
-                        .SetContentTitle(title)
-                        .SetContentText(body)
-                        .SetChannelId(ChannelId)
-                        .SetAutoCancel(true)
-                        .SetContentIntent(pendingIntent)
-                        .SetVibrate(new long[] { 1000, 1000 })
-                        .SetLights(Android.Graphics.Color.Blue, 1, 1);
-
-                    var style = new Android.Support.V4.App.NotificationCompat.InboxStyle();
-                    style.SetBigContentTitle(title);
-                    foreach (string line in (body ?? "").Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None))
-                    {
-                        style.AddLine(line);
-                    }
-                    notificationBuilder.SetStyle(style);
-
-                    notificationManager.Notify(notificationId++, notificationBuilder.Build());
-                }
-                else
-                {
-                    var notificationBuilder = new Notification.Builder(this);
-                    notificationBuilder.SetSmallIcon(Resource.Drawable.custom_small)
-                        .SetContentTitle(title)
-                        .SetContentText(body)
-                        .SetAutoCancel(true)
-                        .SetContentIntent(pendingIntent)
-                        .SetVibrate(new long[] { 1000, 1000 })
-                        .SetLights(Android.Graphics.Color.Blue, 1, 1);
-
-                    notificationManager.Notify(notificationId++, notificationBuilder.Build());
-                }
+                style.AddLine(line);
             }
-            catch (Exception e)
-            {
-                Toast.MakeText(this, e.ToString(), ToastLength.Short).Show();
-            }
+
+            Notify(title, body, style);
         }
 
         /// <summary>
@@ -136,57 +99,47 @@ namespace IManager_Native.Droid
         /// </summary>
         public void ShowImageNotification(PSA_MESSAGE_NOT packet)
         {
+            Android.Support.V4.App.NotificationCompat.BigPictureStyle style = null;
             try
             {
-                var pendingIntent = IntroPendingIntent();
+                URL url = new URL(packet.ImageUri);
+                Android.Graphics.Bitmap bitmap = Android.Graphics.BitmapFactory.DecodeStream(url.OpenConnection().InputStream);
+                if (bitmap != null)
+                {
+                    style = new Android.Support.V4.App.NotificationCompat.BigPictureStyle();
+                    style.SetBigContentTitle(packet.Title);
+                    style.SetSummaryText(packet.Body);
+                    style.BigPicture(bitmap);
+                }
+            }
+            catch (Exception)
+            {
+            }
+
+            Notify(packet.Title, packet.Body, style);
+        }
+
+        void Notify(string title, string body, Android.Support.V4.App.NotificationCompat.Style style)
+        {
+            try
+            {
                 var notificationManager = (NotificationManager)GetSystemService(Context.NotificationService);
+                var notificationBuilder = new Android.Support.V4.App.NotificationCompat.Builder(this)
+                    .SetSmallIcon(Resource.Drawable.custom_small_21)
+                    .SetContentTitle(title)
+                    .SetContentText(body)
+                    .SetChannelId(ChannelId)
+                    .SetAutoCancel(true)
+                    .SetContentIntent(IntroPendingIntent())
+                    .SetVibrate(new long[] { 1000, 1000 })
+                    .SetLights(Android.Graphics.Color.Blue, 1, 1);
 
-                if ((int)Build.VERSION.SdkInt >= 21)
+                if (style != null)
                 {
-                    var notificationBuilder = new Android.Support.V4.App.NotificationCompat.Builder(this)
-                        .SetSmallIcon(Resource.Drawable.custom_small_21)
-                        .SetContentTitle(packet.Title)
-                        .SetContentText(packet.Body)
-                        .SetChannelId(ChannelId)
-                        .SetAutoCancel(true)
-                        .SetContentIntent(pendingIntent);
-
-                    Android.Graphics.Bitmap bitmap = null;
-                    try
-                    {
-                        if (string.IsNullOrEmpty(packet.ImageUri) == false)
-                        {
-                            URL url = new URL(packet.ImageUri);
-                            bitmap = Android.Graphics.BitmapFactory.DecodeStream(url.OpenConnection().InputStream);
-                        }
-                    }
-                    catch (Exception)
-                    {
-                        bitmap = null;
-                    }
-
-                    if (bitmap != null)
-                    {
-                        var style = new Android.Support.V4.App.NotificationCompat.BigPictureStyle();
-                        style.SetBigContentTitle(packet.Title);
-                        style.SetSummaryText(packet.Body);
-                        style.BigPicture(bitmap);
-                        notificationBuilder.SetStyle(style);
-                    }
-
-                    notificationManager.Notify(notificationId++, notificationBuilder.Build());
+                    notificationBuilder.SetStyle(style);
                 }
-                else
-                {
-                    var notificationBuilder = new Notification.Builder(this);
-                    notificationBuilder.SetSmallIcon(Resource.Drawable.custom_small)
-                        .SetContentTitle(packet.Title)
-                        .SetContentText(packet.Body)
-                        .SetAutoCancel(true)
-                        .SetContentIntent(pendingIntent);
 
-                    notificationManager.Notify(notificationId++, notificationBuilder.Build());
-                }
+                notificationManager.Notify(notificationId++, notificationBuilder.Build());
             }
             catch (Exception e)
             {
