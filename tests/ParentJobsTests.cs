@@ -1,9 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Text;
 using CommonData;
-using IManager_Native.Manager;
 using Xunit;
 
 namespace IManager.Tests
@@ -17,10 +15,6 @@ namespace IManager.Tests
         /// <summary>Logs in, types the commands, returns what each `screen` printed (index 0: before the first).</summary>
         static string[] Screens(Phone phone, string id, params string[] commands) =>
             phone.Run(Phone.LogIn(id).Concat(commands).Append("screen").ToArray()).Split("Activity\n");
-
-        /// <summary>A parent who has just joined (no academy yet).</summary>
-        static void NewParent() =>
-            Assert.Equal(ErrorType.OK, PacketManager.Join("new@imanager.test", Convert.ToBase64String(Encoding.UTF8.GetBytes("parent123")), "01099998888", "").Result);
 
         static string Picture(Phone phone)
         {
@@ -36,7 +30,7 @@ namespace IManager.Tests
         public void SearchSchoolListsFindsNoneAndPicksAnAcademy()
         {
             using var phone = new Phone();
-            NewParent();
+            Phone.NewParent();
             string[] s = Screens(phone, "new@imanager.test", "screen",
                 "type editTextSearchSchool 햇님", "tap buttonSearch", "wait 0.5", "screen",
                 "type editTextSearchSchool 없는", "key editTextSearchSchool ENTER", "wait 0.5", "screen",
@@ -56,7 +50,7 @@ namespace IManager.Tests
         public void InsertChildInfoConfirmsAndRegistersAcademyParentsAndChildWithPhoto()
         {
             using var phone = new Phone();
-            NewParent();
+            Phone.NewParent();
             string[] s = Screens(phone, "new@imanager.test",
                 "type editTextSearchSchool 달님", "tap buttonSearch", "wait 0.5", "tap ButtonCheckAll",
                 "type editTextChildName 새싹", "type editTextBirthDay 201801", "type editTextMomName 엄마",

@@ -37,6 +37,11 @@ namespace IManager.Tests
             "wait 3",
         };
 
+        /// <summary>A parent who has just joined (no academy yet): new@imanager.test / parent123.</summary>
+        public static void NewParent() =>
+            Assert.Equal(CommonData.ErrorType.OK, IManager_Native.Manager.PacketManager.Join("new@imanager.test",
+                Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("parent123")), "01099998888", "").Result);
+
         public void Dispose()
         {
             Server.Dispose();

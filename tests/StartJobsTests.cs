@@ -1,6 +1,3 @@
-using System;
-using System.Text;
-using IManager_Native.Manager;
 using Xunit;
 
 namespace IManager.Tests
@@ -26,7 +23,7 @@ namespace IManager.Tests
         public void LoginLandsEachAccountOnItsScreen(string id, string password, string activity)
         {
             using var phone = new Phone();
-            PacketManager.Join("new@imanager.test", Convert.ToBase64String(Encoding.UTF8.GetBytes("parent123")), "01011112222", "");
+            Phone.NewParent();
 
             string screen = phone.Run([.. Phone.LogIn(id, password), "screen"]);
 
