@@ -6,6 +6,10 @@ using Xunit;
 
 namespace IManager.Tests
 {
+    // IMANAGER_SERVER and UserData are process-wide: these tests run alone, one after another.
+    [CollectionDefinition("Server", DisableParallelization = true)]
+    public class ServerCollection { }
+
     /// <summary>
     /// The device console in-process against a fresh server stand-in, as a user types its commands.
     /// IMANAGER_SERVER is process-wide, so every test that uses it runs in the "Server" collection.
