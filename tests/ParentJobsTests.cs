@@ -56,13 +56,16 @@ namespace IManager.Tests
                 "type editTextChildName 새싹", "type editTextBirthDay 201801", "type editTextMomName 엄마",
                 "type editTextMomPhoneNumber 01011112222", "type editTextFatherName 아빠", "screen",
                 "type editTextFatherPhoneNumber 01033334444", "tap buttonAddChildParent", "screen",
-                "type editTextBirthDay 20180105", "tap buttonPhoto", "pick " + Picture(phone), "wait 0.5",
+                "type editTextBirthDay 20181305", "tap buttonAddChildParent", "type editTextBirthDay 20180105",
+                "tap buttonAddChildParent", "tap Button_CancelBt", "wait 1", "screen", "tap buttonPhoto", "pick " + Picture(phone), "wait 0.5",
                 "tap buttonAddChildParent", "screen", "tap Button_OkBt", "wait 1");
 
             Assert.DoesNotContain("buttonAddChildParent", s[1]);
             Assert.Contains("buttonAddChildParent Button \"등록하기\"\ntoast: 생일을 정확히 입력해주세요", s[2]);
+            Assert.Contains("buttonAddChildParent Button \"등록하기\"\ntoast: 생일을 정확히 입력해주세요", s[3]);
+            Assert.EndsWith("InsertChildInfo", s[2]);   // a cancelled confirm stays here
             Assert.Contains("TextView_Child_Name TextView \"새싹\"\n  TextView_Child_Birthday TextView \"20180105\"\n  " +
-                "TextView_Mom_Info TextView \"엄마 | 01011112222\"\n  TextView_Father_Info TextView \"아빠 | 01033334444\"", s[3]);
+                "TextView_Mom_Info TextView \"엄마 | 01011112222\"\n  TextView_Father_Info TextView \"아빠 | 01033334444\"", s[4]);
 
             var state = phone.Server.State;
             var parent = state.Accounts.Single(a => a.Email == "new@imanager.test");
@@ -70,9 +73,38 @@ namespace IManager.Tests
             Assert.Equal((2, "엄마", "01033334444"), (parent.AcademyUid, parent.MotherName, parent.FatherPhone));
             Assert.Equal(("새싹", new DateTime(2018, 1, 5)), (child.Name, child.Birth));
             AssertJpeg(phone, child.PictureUri);
-            Assert.EndsWith("ParentMain", s[3]);
-            Assert.Contains("ImageViewSoloChildPhoto ImageView image " + child.PictureUri, s[4]);
-            Assert.Contains("TextViewSoloSchoolNameTitle TextView \"달님어린이집\\n별빛반\"\n  TextViewSoloChildNameTitle TextView \"새싹\"", s[4]);
+            Assert.EndsWith("ParentMain", s[4]);
+            Assert.Contains("ImageViewSoloChildPhoto ImageView image " + child.PictureUri, s[5]);
+            Assert.Contains("TextViewSoloSchoolNameTitle TextView \"달님어린이집\\n별빛반\"\n  TextViewSoloChildNameTitle TextView \"새싹\"", s[5]);
+        }
+
+        [Fact]
+        public void InsertChildInfoSaysSoWhenTheServerRefusesTheAcademyOrTheParents()
+        {
+            // each academy update flips the new parent between teacher (refused) and parent: the 1st confirm fails
+            // at the academy, the 2nd gets past it and fails at the parents' info
+            using var phone = new Phone((request, state) =>
+            {
+                var parent = state.Accounts.Single(a => a.Email == "new@imanager.test");
+                if (request.Contains("SEARCH_ACADEMY") || request.Contains("UPDATE_PARENT_ACADMEY"))
+                    parent.AccountType = parent.AccountType == AccountType.NORMAL ? AccountType.TEACHER : AccountType.NORMAL;
+            });
+            Phone.NewParent();
+            string[] s = Screens(phone, "new@imanager.test",
+                "type editTextSearchSchool 달님", "tap buttonSearch", "wait 0.5", "tap ButtonCheckAll",
+                "type editTextChildName 새싹", "type editTextBirthDay 20180105", "type editTextMomName 엄마",
+                "type editTextMomPhoneNumber 01011112222", "type editTextFatherName 아빠", "type editTextFatherPhoneNumber 01033334444",
+                "tap buttonAddChildParent", "tap Button_OkBt", "wait 1", "screen", "tap buttonAddChildParent", "tap Button_OkBt", "wait 1");
+
+            const string Refused = "toast: 아이 정보를 업데이트 하지 못 했어요\\n다시 시도해주세요";
+            Assert.Equal(("InsertChildInfo", "InsertChildInfo"), (s[0][^15..], s[1][^15..]));
+            Assert.Contains(Refused, s[1]);
+            Assert.Contains(Refused, s[2]);
+            Assert.DoesNotContain("dialog:", s[1] + s[2]);
+            var state = phone.Server.State;
+            var parent = state.Accounts.Single(a => a.Email == "new@imanager.test");
+            Assert.Equal((2, (string)null), (parent.AcademyUid, parent.MotherName));
+            Assert.DoesNotContain(state.Children, c => c.ParentUid == parent.UserUid);
         }
 
         [Fact]
@@ -104,7 +136,7 @@ namespace IManager.Tests
             using var phone = new Phone();
             phone.Server.State.Children[2].AcademyUid = 2;   // 이구름 goes to 달님어린이집
             string[] s = Screens(phone, "mom2@imanager.test", "screen", Pager + "1", "screen",
-                "tap ButtonGotoSchool", "tap ButtonOK", "wait 0.5", Pager + "0", "tap ButtonNotGotoSchool", "screen", "tap ButtonOK", "wait 0.5",
+                "tap ButtonGotoSchool", "tap ButtonOK", "wait 0.5", "screen", Pager + "0", "tap ButtonNotGotoSchool", "screen", "tap ButtonOK", "wait 0.5",
                 "back", "screen", "back");
 
             Assert.Contains("TextViewChildNameTitle TextView \"이바다\"", s[1]);
@@ -112,13 +144,35 @@ namespace IManager.Tests
             Assert.Contains("TextViewChildNameTitle TextView \"이구름\"", s[2]);
             Assert.Contains("TextViewBus TextView \"서울 12가 3456 | 정기사기사님\"", s[1]);
             Assert.Contains("TextViewBus TextView \"경기 34나 5678 | 강기사기사님\"\n  ButtonCallBus Button \"전화\"\n  RelativeLayoutDirectorParent RelativeLayout\n  - LinearLayout\n  TextViewTeacher TextView \"오달님 | 031.876.5432\"", s[2]);
-            Assert.Contains("TextViewTitle TextView \"아이결석\"", s[3]);
-            Assert.Contains("TextViewChildNameTitle TextView \"이바다\"", s[4]);
-            Assert.Contains("TextViewUpdate TextView \"결석\"", s[4]);
-            Assert.Contains("toast: 한번 더 누르시면 종료합니다.", s[4]);
-            Assert.EndsWith("app ended\n", s[4]);
+            Assert.Contains("TextViewChildNameTitle TextView \"이구름\"", s[3]);
+            Assert.Contains("TextViewBus TextView \"경기 34나 5678 | 강기사기사님\"", s[3]);
+            Assert.Contains("TextViewTitle TextView \"아이결석\"", s[4]);
+            Assert.Contains("TextViewChildNameTitle TextView \"이바다\"", s[5]);
+            Assert.Contains("TextViewUpdate TextView \"결석\"", s[5]);
+            Assert.Contains("toast: 한번 더 누르시면 종료합니다.", s[5]);
+            Assert.EndsWith("app ended\n", s[5]);
             var children = phone.Server.State.Children;
             Assert.Equal((ChildCheckState.MissWait, ChildCheckState.AttendanceWait), (children[1].State, children[2].State));
+        }
+
+        [Fact]
+        public void ParentMainWaitsWhenTheChildListIsRefusedAndCallsTheShownChildAfterOneIsGone()
+        {
+            using var phone = new Phone((request, state) =>
+            {
+                if (request.Contains("LOGIN_REQ") && request.Contains("\"UserUid\":2,"))
+                    state.Accounts.Single(a => a.UserUid == 2).AccountType = AccountType.TEACHER;   // mom1's child list is refused
+                if (request.Contains("UPDATE_CHILD_CHECK_REQ"))
+                    state.Children.RemoveAll(c => c.Name == "이구름");
+            });
+            string[] refused = Screens(phone, "mom1@imanager.test");
+            string[] s = Screens(phone, "mom2@imanager.test", Pager + "1", "tap ButtonGotoSchool", "tap ButtonOK", "wait 0.5",
+                "push PSA_MESSAGE_NOT {\"Title\":\"등원확인\",\"Body\":\"이바다 등원\"}", "wait 1", "tap ButtonCallBus");
+
+            Assert.EndsWith("ParentMain", refused[0]);
+            Assert.Contains("TextViewChildWaitTitle TextView \"아직 등록대기중이네요\\n잠시만 기다려주세요 :)\"", refused[1]);
+            Assert.Contains("TextViewSoloChildNameTitle TextView \"이바다\"", s[1]);
+            Assert.Contains("intent: android.intent.action.CALL tel:01033334444", s[1]);
         }
 
         [Fact]
@@ -158,15 +212,24 @@ namespace IManager.Tests
             using var phone = new Phone();
             string[] s = Screens(phone, "mom1@imanager.test", Menu, "tap RelativeLayoutChildManager", "wait 0.5",
                 "tap CommonDialogView_MainButton", "type AddChildEditTextChildName 김바람", "type AddChildEditTextBirthday 2019",
-                "tap AddChildButtonRequest", "type AddChildEditTextBirthday 20190303", "tap AddChildButtonRequest", "wait 0.5", "screen",
+                "tap AddChildButtonRequest", "type AddChildEditTextBirthday 20191305", "tap AddChildButtonRequest", "wait 0.5", "screen", "tap Button_OkBt",
+                "type AddChildEditTextBirthday 20190303", "tap AddChildButtonRequest", "wait 0.5", "screen",
                 "tap Button_OkBt", "wait 0.5");
 
             Assert.Contains("toast: 생일을 정확히 입력해주세요", s[1]);
-            Assert.Contains("TextView_Title TextView \"아이 추가 완료\"", s[1]);
+            Assert.Contains("TextView_Message TextView \"생일을 다시 입력해주세요 (ex.20181225)\"", s[1]);
+            Assert.Contains("TextView_Title TextView \"아이 추가 완료\"", s[2]);
             var child = phone.Server.State.Children.Last();
             Assert.Equal((2, "김바람", new DateTime(2019, 3, 3)), (child.ParentUid, child.Name, child.Birth));
-            Assert.EndsWith("ChildManagement", s[1]);
-            Assert.Contains("TextViewChildName TextView \"김바람\"\n  TextViewBirthDay TextView \"2019년03월03일\"\n  TextViewSchool TextView \"햇님어린이집|해바라기반\"", s[2]);
+            Assert.EndsWith("ChildManagement", s[2]);
+            Assert.Contains("TextViewChildName TextView \"김바람\"\n  TextViewBirthDay TextView \"2019년03월03일\"\n  TextViewSchool TextView \"햇님어린이집|해바라기반\"", s[3]);
+        }
+
+        [Fact]
+        public void DownloadsPictureWhoseIdIsItsPathGivesThatPath()
+        {
+            var picked = Android.Net.Uri.Parse("content://com.android.providers.downloads.documents/document/raw%3A%2Fstorage%2Femulated%2F0%2FDownload%2Fpic.jpg");
+            Assert.Equal("/storage/emulated/0/Download/pic.jpg", IManager_Native.Droid.Utill.GetRealFilePathUtill.getPath(null, picked));
         }
     }
 }

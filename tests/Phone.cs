@@ -16,10 +16,15 @@ namespace IManager.Tests
     /// </summary>
     public sealed class Phone : IDisposable
     {
-        public ServerHost Server { get; } = ServerHost.Start();
+        public ServerHost Server { get; }
         public string DataDir { get; } = Path.Combine(Path.GetTempPath(), "imanager-" + Guid.NewGuid().ToString("N"));
 
-        public Phone() => Environment.SetEnvironmentVariable("IMANAGER_SERVER", Server.Address);
+        /// <param name="answered">Called with each request the server answered ("POST /ON_... ack") before the app reads it: a test's change of the server state mid-run.</param>
+        public Phone(Action<string, ServerState> answered = null)
+        {
+            Server = ServerHost.Start(log: answered == null ? null : request => answered(request, Server.State));
+            Environment.SetEnvironmentVariable("IMANAGER_SERVER", Server.Address);
+        }
 
         /// <summary>Starts the app with this data folder, types the commands, returns all it printed.</summary>
         public string Run(params string[] commands)

@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 namespace IManager.Tests
@@ -62,6 +63,11 @@ namespace IManager.Tests
             Assert.StartsWith("ParentMainActivity\n", screen);
             Assert.Contains("TextView_Message TextView \"정말 로그아웃 하시겠어요?\"", screen);
             Assert.Matches(@"\nLoginActivity\n(  .*\n)*$", screen);
+            Assert.Contains("login_ImageViewAutoLoginCheck ImageView image menu_common_join_radio_yes", screen);
+
+            // unticked at the next login: the start after that stays on the login screen
+            phone.Run("wait 3", "type join_EditTextPassword parent123", "tap login_ButtonAutoLogin", "tap login_ButtonLoginStart", "wait 3");
+            Assert.Matches(@"^LoginActivity\n(  .*\n)*$", phone.Run("wait 6", "screen"));
         }
 
         [Fact]
@@ -85,7 +91,9 @@ namespace IManager.Tests
             Assert.Contains("toast: 아이디를 다시 확인해 주세요\n", screen);
             Assert.Contains("toast: 사용가능한 아이디 입니다\ntoast: 비밀번호길이가 짧습니다 :(\ntoast: 비밀번호가 일치하지 않습니다 :(\n" +
                 "toast: 휴대폰 번호를 입력해주세요 :)\ntoast: 약관에 동의해주세요 :)\ntoast: 회원가입이 완료되었습니다 :)\\n로그인 해주세요\n", screen);
-            Assert.Contains("\nSearchSchoolActivity\n", screen);
+            Assert.Equal(CommonData.AccountType.TEACHER, phone.Server.State.Accounts.Single(a => a.Email == "newmom@imanager.test").AccountType);
+            Assert.Contains("\nTeacherMainActivity\n", screen);
+            Assert.Contains("TextViewTotalChildCount TextView \"재원생 리스트 0명\"", screen);
         }
 
         [Fact]

@@ -73,13 +73,17 @@ namespace IManager.Tests
         public void SearchShowsMatchesAndBackShowsAll()
         {
             using var phone = new Phone();
-            string screen = phone.Run(Teacher("type EditTextChildName 이", "tap ButtonSearch", "screen", "back", "screen"));
+            string screen = phone.Run(Teacher("tap ButtonCheckChild#3", "type EditTextChildName 이", "tap ButtonSearch", "screen",
+                "tap ButtonCheckChild#1", "screen", "back", "screen"));
             string[] shots = screen.Split("TeacherMainActivity\n").Skip(1).ToArray();
 
             Assert.Equal(2, shots[0].Split("TextViewChildName").Length - 1);
-            Assert.Contains("\"이구름\"", shots[0]);
+            Assert.Contains("\"이구름\"\n  ImageViewCheckChild ImageView image teacher_click\n", shots[0]);
             Assert.DoesNotContain("\"김하늘\"", shots[0]);
-            Assert.Equal(4, shots[1].Split("TextViewChildName").Length - 1);
+            // a child checked before the search is unchecked by a tap in the found list
+            Assert.Contains("\"이구름\"\n  ImageViewCheckChild ImageView image teacher_unclick\n", shots[1]);
+            Assert.Contains("background teacher_check_btn_1", shots[1]);
+            Assert.Equal(4, shots[2].Split("TextViewChildName").Length - 1);
         }
 
         [Fact]

@@ -268,18 +268,21 @@ namespace Android.Net
 
         public string Authority => Rest.StartsWith("//") ? Rest.Substring(2).Split('/')[0] : null;
 
-        public string Path
+        string EncodedPath
         {
             get
             {
                 if (!Hierarchical) return null;
                 var rest = Rest;
                 if (rest.StartsWith("//")) { int slash = rest.IndexOf('/', 2); rest = slash < 0 ? "" : rest.Substring(slash); }
-                return global::System.Uri.UnescapeDataString(rest);
+                return rest;
             }
         }
 
-        internal IList<string> PathSegments => (Path ?? "").Split('/', StringSplitOptions.RemoveEmptyEntries);
+        public string Path => EncodedPath == null ? null : global::System.Uri.UnescapeDataString(EncodedPath);
+
+        /// <summary>Split where the encoded path has a '/', then each segment decoded (a document id may hold "%2F").</summary>
+        internal IList<string> PathSegments => (EncodedPath ?? "").Split('/', StringSplitOptions.RemoveEmptyEntries).Select(global::System.Uri.UnescapeDataString).ToList();
     }
 }
 

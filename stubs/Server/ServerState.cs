@@ -103,7 +103,7 @@ namespace IManager.Server
                 Password = Typed(req.Password) ?? req.Password,
                 Phone = req.Phone,
                 Pin = req.Pin,
-                AccountType = AccountType.NORMAL,
+                AccountType = req.AccountType,
             });
             return new PAS_CREATE_ACCOUNT_ACK();
         }

@@ -47,6 +47,7 @@ namespace CommonData.Packet
         public string Password;
         public string Phone;
         public string Pin;
+        public AccountType AccountType;
     }
 
     public class PAS_CREATE_ACCOUNT_ACK

@@ -11,6 +11,7 @@ using CommonData;
 using CommonData.Data;
 using Java.IO;
 using System;
+using System.Globalization;
 using Android;
 using Android.Support.V4.App;
 using Android.Support.V4.Content;
@@ -134,7 +135,7 @@ namespace IManager_Native.Droid.Parent_Activity
 
         void ButtonAddChildParent_Click(object sender, EventArgs e)
         {
-            if (EditTextBirthday.Text.Length != 8)
+            if (EditTextBirthday.Text.Length != 8 || !DateTime.TryParseExact(EditTextBirthday.Text, "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out _))
             {
                 IManagerApplication.RootApplication.ShowToast(this, "생일을 정확히 입력해주세요");
                 return;
@@ -208,8 +209,11 @@ namespace IManager_Native.Droid.Parent_Activity
             switch (requestCode)
             {
                 case 1:
-                    IManagerApplication.RootApplication.ProgressStart(this, "아이 정보를 업데이트 중 입니다");
-                    UpdateSchoolInfoTask();
+                    if (resultCode == Result.Ok)
+                    {
+                        IManagerApplication.RootApplication.ProgressStart(this, "아이 정보를 업데이트 중 입니다");
+                        UpdateSchoolInfoTask();
+                    }
                     break;
                 case 1000:
                     if (resultCode == Result.Ok)
@@ -271,11 +275,16 @@ namespace IManager_Native.Droid.Parent_Activity
 
             var result_updateSchool = await task_updateSchool;
             var packet = result_updateSchool;
-            var errorType = packet.Result;
+            var errorType = packet?.Result;
 
             if (errorType == ErrorType.None)
             {
                 UpdateParentInfoTask();
+            }
+            else
+            {
+                IManagerApplication.RootApplication.progressOFF();
+                IManagerApplication.RootApplication.ShowToast(this, "아이 정보를 업데이트 하지 못 했어요\n다시 시도해주세요");
             }
         }
 
@@ -294,11 +303,16 @@ namespace IManager_Native.Droid.Parent_Activity
 
             var result_updateParent = await task_updateParent;
             var packet = result_updateParent;
-            var errorType = packet.Result;
+            var errorType = packet?.Result;
 
             if (errorType == ErrorType.None)
             {
                 UpdateChildInfoTask();
+            }
+            else
+            {
+                IManagerApplication.RootApplication.progressOFF();
+                IManagerApplication.RootApplication.ShowToast(this, "아이 정보를 업데이트 하지 못 했어요\n다시 시도해주세요");
             }
         }
 

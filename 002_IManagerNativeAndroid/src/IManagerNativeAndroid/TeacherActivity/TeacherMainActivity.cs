@@ -66,7 +66,7 @@ namespace IManager_Native.Droid.Teacher_Activity
         Button ButtonCheckAllCheck;
 
         PAS_GET_CLASS_CHILD_ACK ClassPacket;
-        List<MobileChildData> ListChildData;
+        List<MobileChildData> ListChildData = new List<MobileChildData>();
 
         //----뒤로가기 2번누르면 종료--------
         long BackKeyPressedTime;
@@ -114,7 +114,7 @@ namespace IManager_Native.Droid.Teacher_Activity
             int academyUid = Intent.GetIntExtra("AcademyUid", -1);
             ClassPacket = PacketManager.TeacherClassInfo(academyUid);
 
-            if (ClassPacket.Result == ErrorType.Success)
+            if (ClassPacket?.Result == ErrorType.Success)
             {
                 ListChildData = new List<MobileChildData>();
 
@@ -488,7 +488,7 @@ namespace IManager_Native.Droid.Teacher_Activity
 
             PAS_UPDATE_CHILD_CHECK_ACK ackUpdateState = PacketManager.UpdateChildState(updateChildState);
 
-            if (ackUpdateState.Result == ErrorType.Success)
+            if (ackUpdateState?.Result == ErrorType.Success)
             {
                 Intent i = new Intent(this, typeof(CommonDialogActivity));
                 i.PutExtra("Title", "등원처리");

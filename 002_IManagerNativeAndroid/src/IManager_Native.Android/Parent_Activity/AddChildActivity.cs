@@ -23,6 +23,7 @@ using IManager_Native.Utill;
 using Java.Lang;
 using Square.OkHttp3;
 using System;
+using System.Globalization;
 using System.IO;
 using System.Threading.Tasks;
 
@@ -135,7 +136,7 @@ namespace IManager_Native.Droid.Parent_Activity
 
             DateTime ValueDateTime = new DateTime();
 
-            if (EditTextBirthday.Text.Length != 8)
+            if (EditTextBirthday.Text.Length != 8 || !DateTime.TryParseExact(EditTextBirthday.Text, "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out ValueDateTime))
             {
                 Intent CN = new Intent(this, typeof(CommonDialogActivity));
                 CN.PutExtra("Title", "생일 입력");

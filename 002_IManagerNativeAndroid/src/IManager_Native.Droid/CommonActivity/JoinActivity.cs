@@ -57,6 +57,7 @@ namespace IManager_Native.Droid.CommonActivity
         InputMethodManager EditTextInputManager;
 
         bool IsIDCheck = false;
+        AccountType JoinAccountType = AccountType.NORMAL;
 
         protected override void OnCreate(Bundle savedInstanceState)
         {
@@ -200,7 +201,7 @@ namespace IManager_Native.Droid.CommonActivity
             var bPassword = System.Text.Encoding.UTF8.GetBytes(EditTextPassword.Text);
             string base64Password = System.Convert.ToBase64String(bPassword);
 
-            return PacketManager.Join(EditTextEmail.Text, base64Password, EditTextPhone.Text, EditTextPin.Text);
+            return PacketManager.Join(EditTextEmail.Text, base64Password, EditTextPhone.Text, EditTextPin.Text, JoinAccountType);
         }
 
         void InitTopLayout()
@@ -301,10 +302,12 @@ namespace IManager_Native.Droid.CommonActivity
             switch (type)
             {
                 case "P":
+                    JoinAccountType = AccountType.NORMAL;
                     Glide.With(this).Load(Resource.Drawable.menu_common_radio_yes).Into(ImageViewParentCheck);
                     Glide.With(this).Load(Resource.Drawable.menu_common_radio_no).Into(ImageViewTeacherCheck);
                     break;
                 case "T":
+                    JoinAccountType = AccountType.TEACHER;
                     Glide.With(this).Load(Resource.Drawable.menu_common_radio_yes).Into(ImageViewTeacherCheck);
                     Glide.With(this).Load(Resource.Drawable.menu_common_radio_no).Into(ImageViewParentCheck);
                     break;

@@ -48,7 +48,7 @@ namespace IManager_Native.Droid.CommonActivity
             SetContentView(Resource.Layout.Login);
 
             bool IsLogout = Intent.GetBooleanExtra("IsLogout", false);
-            bool IsAutoLogin = KeyValueManager.GetBool("IsAutoLogin", this);
+            IsAutoLogin = KeyValueManager.GetBool("IsAutoLogin", this);
 
             InitSetting();
             InitView();
@@ -190,6 +190,11 @@ namespace IManager_Native.Droid.CommonActivity
                         KeyValueManager.SaveData("LoginPassword", EditTextPassword.Text, this);
                         KeyValueManager.SaveData("IsAutoLogin", true, this);
                     }
+                    else
+                    {
+                        KeyValueManager.SaveData("LoginPassword", "", this);
+                        KeyValueManager.SaveData("IsAutoLogin", false, this);
+                    }
 
                     if (LoginACK.AccountType == AccountType.NORMAL)
                     {
@@ -259,6 +264,10 @@ namespace IManager_Native.Droid.CommonActivity
         {
             Glide.With(this).Load(Resource.Drawable.login_logo).Into(ImageViewLogo);
             EditTextID.Text = AutoLoginID;
+            if (IsAutoLogin)
+            {
+                Glide.With(this).Load(Resource.Drawable.menu_common_join_radio_yes).Into(ImageViewAutoLoginCheck);
+            }
         }
 
         private void ButtonAutoLogin_Click(object sender, EventArgs e)

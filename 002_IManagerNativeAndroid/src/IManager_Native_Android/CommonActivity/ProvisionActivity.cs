@@ -70,14 +70,11 @@ namespace IManager_Native.Droid.CommonActivity
 
             PacketACK = await task;
 
-            if (PacketACK != null)
+            if (PacketACK != null && PacketACK.Result == ErrorType.Success)
             {
-                if (PacketACK.Result == ErrorType.Success)
-                {
-                    InitView();
-                    UpdateUI();
-                    IManagerApplication.RootApplication.progressOFF();
-                }
+                InitView();
+                UpdateUI();
+                IManagerApplication.RootApplication.progressOFF();
             }
             else
             {

@@ -18,7 +18,7 @@ namespace IManager_Native.Manager
     /// </summary>
     public static class PacketManager
     {
-        const string DefaultServer = "http://server.example:10109";
+        const string DefaultServer = "https://server.example:10109";
         static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 
         public static string Server
@@ -33,9 +33,9 @@ namespace IManager_Native.Manager
         public static PAS_LOGIN_ACK Login(string id, string base64Password) =>
             Post<PAS_LOGIN_ACK>(ReqPacketList.PAS_LOGIN_REQ, new PAS_LOGIN_REQ { Email = id, Password = base64Password });
 
-        public static PAS_CREATE_ACCOUNT_ACK Join(string email, string base64Password, string phone, string pin) =>
+        public static PAS_CREATE_ACCOUNT_ACK Join(string email, string base64Password, string phone, string pin, AccountType accountType = AccountType.NORMAL) =>
             Post<PAS_CREATE_ACCOUNT_ACK>(ReqPacketList.PAS_CREATE_ACCOUNT_REQ,
-                new PAS_CREATE_ACCOUNT_REQ { Email = email, Password = base64Password, Phone = phone, Pin = pin });
+                new PAS_CREATE_ACCOUNT_REQ { Email = email, Password = base64Password, Phone = phone, Pin = pin, AccountType = accountType });
 
         public static PAS_CHECK_EMAIL_ACK CheckID(string email) =>
             Post<PAS_CHECK_EMAIL_ACK>(ReqPacketList.PAS_CHECK_EMAIL_REQ, new PAS_CHECK_EMAIL_REQ { Email = email });

@@ -63,6 +63,9 @@ namespace IManager_Native.Droid.Teacher_Activity.TeacherMainActivityResource
                     imageLoadManager.Load(Resource.Drawable.teacher_unclick).Into(vh.ImageViewNotHereChild);
                     break;
             }
+
+            vh.IsCheckChild = listChildData[position].ChildData.TodayState == ChildCheckState.Checked;
+            vh.IsNotHereChild = listChildData[position].ChildData.TodayState == ChildCheckState.NotHere;
         }
 
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)

@@ -14,7 +14,7 @@ namespace IManager_Native.Droid.Utill
             Uri server = new Uri(IManager_Native.Manager.PacketManager.Server);
             string strIp = server.Host;
             int nPort = server.Port;
-            string url = $"http://{strIp}:{nPort}/ON_{CommonData.Utill.Enum.ReqPacketList.PAS_LOGIN_REQ}.aspx";
+            string url = $"{server.Scheme}://{strIp}:{nPort}/ON_{CommonData.Utill.Enum.ReqPacketList.PAS_LOGIN_REQ}.aspx";
             Square.OkHttp3.OkHttpClient client = new Square.OkHttp3.OkHttpClient();
             Org.Json.JSONObject json = new Org.Json.JSONObject();
             try

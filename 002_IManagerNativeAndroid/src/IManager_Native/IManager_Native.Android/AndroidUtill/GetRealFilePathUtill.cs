@@ -27,7 +27,11 @@ namespace IManager_Native.Droid.Utill
                 else if (isDownloadsDocument(uri))
                 {
                     String id = DocumentsContract.GetDocumentId(uri);
-                    Android.Net.Uri contentUri = ContentUris.WithAppendedId(Android.Net.Uri.Parse("content://downloads/public_downloads"), Convert.ToInt64(id));
+                    if (id.StartsWith("raw:"))
+                    {
+                        return id.Substring(4);
+                    }
+                    Android.Net.Uri contentUri = long.TryParse(id, out long downloadId) ? ContentUris.WithAppendedId(Android.Net.Uri.Parse("content://downloads/public_downloads"), downloadId) : uri;
                     return getDataColumn(context, contentUri, null, null);
                 }
                 else if (isMediaDocument(uri))

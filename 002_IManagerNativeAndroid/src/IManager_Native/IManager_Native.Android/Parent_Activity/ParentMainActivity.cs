@@ -90,7 +90,7 @@ namespace IManager_Native.Droid.Parent_Activity
         private TextView TextViewLogout;
 
         private PAS_GET_USER_CHILD_ACK ParentACK;
-        private List<MobileChildData> ListChildData;
+        private List<MobileChildData> ListChildData = new List<MobileChildData>();
 
         private TextView TextViewBus;
         private TextView TextViewTeacher;
@@ -128,7 +128,7 @@ namespace IManager_Native.Droid.Parent_Activity
             PacketManager.SendToken(1);
             ParentACK = await Task.Run(() => ParentMainDataCheckTask());
 
-            ErrorType result = (ErrorType)ParentACK.Result;
+            ErrorType result = ParentACK == null ? ErrorType.Unknown : (ErrorType)ParentACK.Result;
 
             if (result == ErrorType.Success)
             {
@@ -498,7 +498,7 @@ namespace IManager_Native.Droid.Parent_Activity
             ListChildData = new List<MobileChildData>();
             ParentACK = await Task.Run(()=> ParentMainDataCheckTask());
 
-            ErrorType result = (ErrorType)ParentACK.Result;
+            ErrorType result = ParentACK == null ? ErrorType.Unknown : (ErrorType)ParentACK.Result;
             if(result == ErrorType.Success)
             {
                 ListChildData = new List<MobileChildData>();
@@ -526,9 +526,14 @@ namespace IManager_Native.Droid.Parent_Activity
 
         public void UpdateViewPager(int position)
         {
+            if (GetViewwPagerPosition >= ListChildData.Count)
+            {
+                GetViewwPagerPosition = 0;
+            }
+
             if (ListChildData.Count != 0)
             {
-                SetIndicator(0);
+                SetIndicator(GetViewwPagerPosition);
                 if (ListChildData.Count == 1)
                 {
                     RelativeLayoutChildWaitParent.Visibility = ViewStates.Gone;
@@ -602,7 +607,7 @@ namespace IManager_Native.Droid.Parent_Activity
                     }
 
 
-                    UpdateAcademyInfo(0);
+                    UpdateAcademyInfo(GetViewwPagerPosition);
                 }
             }
             else
@@ -782,7 +787,7 @@ namespace IManager_Native.Droid.Parent_Activity
         {
             ParentACK = await Task.Run(() => ParentMainDataCheckTask());
 
-            ErrorType result = (ErrorType)ParentACK.Result;
+            ErrorType result = ParentACK == null ? ErrorType.Unknown : (ErrorType)ParentACK.Result;
             if (result == ErrorType.Success)
             {
                 ListChildData = new List<MobileChildData>();
