@@ -136,7 +136,7 @@ namespace IManager_Native.Droid.Parent_Activity
 
             DateTime ValueDateTime = new DateTime();
 
-            if (EditTextBirthday.Text.Length != 8 || !DateTime.TryParseExact(EditTextBirthday.Text, "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out ValueDateTime))
+            if (EditTextBirthday.Text.Length != 8 || !DateTime.TryParseExact(EditTextBirthday.Text, "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out _))
             {
                 Intent CN = new Intent(this, typeof(CommonDialogActivity));
                 CN.PutExtra("Title", "생일 입력");
