@@ -92,7 +92,7 @@ namespace IManager.Tests
             using var phone = new Phone();
             string screen = phone.Run(Teacher("tap ButtonChildInfo#1", "screen", "tap Button_CallMom", "tap Button_CallFather", "screen"));
 
-            Assert.Contains("ChidInfoDialogActivity", screen);
+            Assert.Contains("ChildInfoDialogActivity", screen);
             Assert.Contains("TextView_Child_Name TextView \"김하늘\"", screen);
             Assert.Contains("TextView_Mom_Info TextView \"박엄마 | 010.2000.0001\"", screen);
             Assert.Contains("TextView_Father_Info TextView \"김아빠 | 010.2000.0002\"", screen);

@@ -82,7 +82,7 @@ namespace IManager_Native.Droid
         /// <summary>
         /// 글 알림 (본문 한 줄씩)
         /// </summary>
-        public void ShowNoticifation(string title, string body)
+        public void ShowNotification(string title, string body)
         {
             var style = new Android.Support.V4.App.NotificationCompat.InboxStyle();
             style.SetBigContentTitle(title);

@@ -29,7 +29,7 @@ namespace IManager_Native.Droid.CommonActivity
         ImageView ImageViewParentCheck;
         ImageView ImageViewTeacherCheck;
         Button ButtonParent;
-        Button ButtonTeaCher;
+        Button ButtonTeacher;
 
         EditText EditTextName;
         EditText EditTextEmail;
@@ -77,7 +77,7 @@ namespace IManager_Native.Droid.CommonActivity
             ImageViewParentCheck = FindViewById<ImageView>(Resource.Id.join_ImageViewParentCheck);
             ImageViewTeacherCheck = FindViewById<ImageView>(Resource.Id.join_ImageViewTeacherCheck);
             ButtonParent = FindViewById<Button>(Resource.Id.join_ButtonParent);
-            ButtonTeaCher = FindViewById<Button>(Resource.Id.join_ButtonTeacher);
+            ButtonTeacher = FindViewById<Button>(Resource.Id.join_ButtonTeacher);
 
             EditTextName = FindViewById<EditText>(Resource.Id.join_EditTextName);
             EditTextEmail = FindViewById<EditText>(Resource.Id.join_EditTextEmail);
@@ -101,12 +101,12 @@ namespace IManager_Native.Droid.CommonActivity
             
             EditTextPassword.TextChanged += delegate (object sender, TextChangedEventArgs e)
             {
-                CheckPasswordLanth(sender, e, "Password");
+                CheckPasswordLength(sender, e, "Password");
             };
 
             EditTextPasswordCheck.TextChanged += delegate (object sender, TextChangedEventArgs e)
             {
-                CheckPasswordLanth(sender, e, "Check");
+                CheckPasswordLength(sender, e, "Check");
             };
 
             EditTextInputManager = (InputMethodManager)GetSystemService(Context.InputMethodService);
@@ -123,9 +123,9 @@ namespace IManager_Native.Droid.CommonActivity
             ButtonCheckProvision.Click += ButtonCheckProvision_Click;
             ButtonShowMeTheProvision.Click += ButtonShowMeTheProvision_Click;
             ButtonParent.Click += (sender, e) => CheckIDType(sender, e, "P");
-            ButtonTeaCher.Click += (sender, e) => CheckIDType(sender, e, "T");
+            ButtonTeacher.Click += (sender, e) => CheckIDType(sender, e, "T");
         }
-        void CheckPasswordLanth(object sender, TextChangedEventArgs e, string type)
+        void CheckPasswordLength(object sender, TextChangedEventArgs e, string type)
         {
 
             switch (type)

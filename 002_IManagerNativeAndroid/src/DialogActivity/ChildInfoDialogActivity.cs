@@ -27,7 +27,7 @@ using IManager_Native.Droid.CustomLayout.CustomLayoutUtill;
 namespace IManager_Native.Droid.DialogActivity
 {
     [Activity(Label = "아이 매니저", Theme = "@android:style/Theme.Dialog", NoHistory = true)]
-    public class ChidInfoDialogActivity : Activity
+    public class ChildInfoDialogActivity : Activity
     {
         MobileChildData ChildData;
 
@@ -42,7 +42,7 @@ namespace IManager_Native.Droid.DialogActivity
 
         ImageView ImageViewChildPhoto;
         TextView TextViewChildName;
-        TextView TextViewBirthdaye;
+        TextView TextViewBirthday;
 
         Button ButtonCancel;
 
@@ -99,7 +99,7 @@ namespace IManager_Native.Droid.DialogActivity
 
             ImageViewChildPhoto = FindViewById<ImageView>(Resource.Id.ImageView_ChildPhoto);
             TextViewChildName = FindViewById<TextView>(Resource.Id.TextView_Child_Name);
-            TextViewBirthdaye = FindViewById<TextView>(Resource.Id.textView2);
+            TextViewBirthday = FindViewById<TextView>(Resource.Id.textView2);
 
             ButtonCancel = FindViewById<Button>(Resource.Id.Button_CancelBt);
 
@@ -118,7 +118,7 @@ namespace IManager_Native.Droid.DialogActivity
 
         private void CallParent(object sender, EventArgs e, string type)
         {
-            string Formmater = "";
+            string stringUri = "";
             Intent intent;
 
             if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
@@ -132,18 +132,18 @@ namespace IManager_Native.Droid.DialogActivity
                     switch (type)
                     {
                         case "Mom":
-                            Formmater = System.String.Format(
+                            stringUri = System.String.Format(
                                 "tel:{0}",
                                 ChildData.ChildData.MotherPhone.Replace(".", ""));
-                            Android.Net.Uri CallUri = Android.Net.Uri.Parse(Formmater);
+                            Android.Net.Uri CallUri = Android.Net.Uri.Parse(stringUri);
                             intent = new Android.Content.Intent(Intent.ActionCall, CallUri);
                             StartActivity(intent);
                             break;
                         case "Fa":
-                            Formmater = System.String.Format(
+                            stringUri = System.String.Format(
                                 "tel:{0}",
                                 ChildData.ChildData.FatherPhone.Replace(".", ""));
-                            Android.Net.Uri CallUri2 = Android.Net.Uri.Parse(Formmater);
+                            Android.Net.Uri CallUri2 = Android.Net.Uri.Parse(stringUri);
                             intent = new Android.Content.Intent(Intent.ActionCall, CallUri2);
                             StartActivity(intent);
                             break;
@@ -155,18 +155,18 @@ namespace IManager_Native.Droid.DialogActivity
                 switch (type)
                 {
                     case "Mom":
-                        Formmater = System.String.Format(
+                        stringUri = System.String.Format(
                             "tel:{0}",
                             ChildData.ChildData.MotherPhone.Replace(".", ""));
-                        Android.Net.Uri CallUri = Android.Net.Uri.Parse(Formmater);
+                        Android.Net.Uri CallUri = Android.Net.Uri.Parse(stringUri);
                         intent = new Android.Content.Intent(Intent.ActionCall, CallUri);
                         StartActivity(intent);
                         break;
                     case "Fa":
-                        Formmater = System.String.Format(
+                        stringUri = System.String.Format(
                             "tel:{0}",
                             ChildData.ChildData.FatherPhone.Replace(".", ""));
-                        Android.Net.Uri CallUri2 = Android.Net.Uri.Parse(Formmater);
+                        Android.Net.Uri CallUri2 = Android.Net.Uri.Parse(stringUri);
                         intent = new Android.Content.Intent(Intent.ActionCall, CallUri2);
                         StartActivity(intent);
                         break;
@@ -200,7 +200,7 @@ namespace IManager_Native.Droid.DialogActivity
                 ChildData.ChildData.DriverName);
 
             TextViewChildName.Text = ChildData.ChildData.Name;
-            TextViewBirthdaye.Text = ChildData.ChildData.Birth.ToString("yyyy년 MM월 dd일");
+            TextViewBirthday.Text = ChildData.ChildData.Birth.ToString("yyyy년 MM월 dd일");
 
             if (!System.String.IsNullOrEmpty(ChildData.ChildData.PictureUri))
             {

@@ -104,7 +104,7 @@ namespace IManager_Native.Droid.Parent_Activity
 
         private Button ButtonCallBus;
         private Button ButtonCallTeacher;
-        private int GetViewwPagerPosition;
+        private int GetViewPagerPosition;
 
         private RelativeLayout RelativeLayoutChildWaitParent;
         private LottieAnimationView LottieViewWait;
@@ -219,15 +219,15 @@ namespace IManager_Native.Droid.Parent_Activity
                     switch (type)
                     {
                         case "Bus":
-                            string stringUriBus = string.Format("tel:{0}", ListChildData[GetViewwPagerPosition].ChildData.DriverPhone.Replace(".",""));
+                            string stringUriBus = string.Format("tel:{0}", ListChildData[GetViewPagerPosition].ChildData.DriverPhone.Replace(".",""));
                             Android.Net.Uri uriBus = Android.Net.Uri.Parse(stringUriBus);
                             Intent busIntent = new Intent(Intent.ActionCall, uriBus);
                             StartActivity(busIntent);
                             break;
                         case "Teacher":
-                            string stringTacher = string.Format("tel:{0}", ListChildData[GetViewwPagerPosition].ChildData.Academy.Phone.Replace(".", ""));
-                            Android.Net.Uri uriTacher = Android.Net.Uri.Parse(stringTacher);
-                            Intent teacherIntent = new Intent(Intent.ActionCall, uriTacher);
+                            string stringTeacher = string.Format("tel:{0}", ListChildData[GetViewPagerPosition].ChildData.Academy.Phone.Replace(".", ""));
+                            Android.Net.Uri uriTeacher = Android.Net.Uri.Parse(stringTeacher);
+                            Intent teacherIntent = new Intent(Intent.ActionCall, uriTeacher);
                             StartActivity(teacherIntent);
                             break;
                     }
@@ -237,15 +237,15 @@ namespace IManager_Native.Droid.Parent_Activity
                     switch (type)
                     {
                         case "Bus":
-                            string stringUriBus = string.Format("tel:{0}", ListChildData[GetViewwPagerPosition].ChildData.DriverPhone.Replace(".", ""));
+                            string stringUriBus = string.Format("tel:{0}", ListChildData[GetViewPagerPosition].ChildData.DriverPhone.Replace(".", ""));
                             Android.Net.Uri uriBus = Android.Net.Uri.Parse(stringUriBus);
                             Intent busIntent = new Intent(Intent.ActionCall, uriBus);
                             StartActivity(busIntent);
                             break;
                         case "Teacher":
-                            string stringTacher = string.Format("tel:{0}", ListChildData[GetViewwPagerPosition].ChildData.Academy.Phone.Replace(".", ""));
-                            Android.Net.Uri uriTacher = Android.Net.Uri.Parse(stringTacher);
-                            Intent teacherIntent = new Intent(Intent.ActionCall, uriTacher);
+                            string stringTeacher = string.Format("tel:{0}", ListChildData[GetViewPagerPosition].ChildData.Academy.Phone.Replace(".", ""));
+                            Android.Net.Uri uriTeacher = Android.Net.Uri.Parse(stringTeacher);
+                            Intent teacherIntent = new Intent(Intent.ActionCall, uriTeacher);
                             StartActivity(teacherIntent);
                             break;
                     }
@@ -443,7 +443,7 @@ namespace IManager_Native.Droid.Parent_Activity
                 }
                 else
                 {
-                    IManagerApplication.RootApplication.ShowNoticifation(pushPacket.Title, pushPacket.Body);
+                    IManagerApplication.RootApplication.ShowNotification(pushPacket.Title, pushPacket.Body);
                 }
             }
             else
@@ -481,11 +481,11 @@ namespace IManager_Native.Droid.Parent_Activity
                 {
                     if (ListChildData[alergyIndex].ChildData.TodayState == ChildCheckState.Absence)
                     {
-                        IManagerApplication.RootApplication.ShowNoticifation("등원확인", "선생님이 아이를 결석처리를 하였습니다");
+                        IManagerApplication.RootApplication.ShowNotification("등원확인", "선생님이 아이를 결석처리를 하였습니다");
                     }
                     else
                     {
-                        IManagerApplication.RootApplication.ShowNoticifation(pushPacket.Title, pushPacket.Body);
+                        IManagerApplication.RootApplication.ShowNotification(pushPacket.Title, pushPacket.Body);
                     }
                 }
             }
@@ -526,14 +526,14 @@ namespace IManager_Native.Droid.Parent_Activity
 
         public void UpdateViewPager(int position)
         {
-            if (GetViewwPagerPosition >= ListChildData.Count)
+            if (GetViewPagerPosition >= ListChildData.Count)
             {
-                GetViewwPagerPosition = 0;
+                GetViewPagerPosition = 0;
             }
 
             if (ListChildData.Count != 0)
             {
-                SetIndicator(GetViewwPagerPosition);
+                SetIndicator(GetViewPagerPosition);
                 if (ListChildData.Count == 1)
                 {
                     RelativeLayoutChildWaitParent.Visibility = ViewStates.Gone;
@@ -550,7 +550,7 @@ namespace IManager_Native.Droid.Parent_Activity
                     TextViewSoloSchoolNameTitle.SetText(content, TextView.BufferType.Spannable);
 
                     TextViewSoloChildNameTitle.Text = ListChildData[0].ChildData.Name;
-                    TextViewSoloToday.Text = string.Format("{0} {1}요일",DateTime.Now.ToString("yyyy년 MM월 dd일"),ConvertDayOfWeek.DayOfWeak(DateTime.Now));
+                    TextViewSoloToday.Text = string.Format("{0} {1}요일",DateTime.Now.ToString("yyyy년 MM월 dd일"),ConvertDayOfWeek.DayOfWeek(DateTime.Now));
 
                     TextViewSoloChildStateMessage.Text = "오늘 우리 아이를 등원 시킬까요?";
                     Glide.With(this).Load(Resource.Drawable.GotoSchool).Into(LottieViewSoloChildState);
@@ -601,13 +601,13 @@ namespace IManager_Native.Droid.Parent_Activity
                         ViewPagerChild.SetPageTransformer(false, new ViewPagerMargin(ViewPagerChild, this, pagerAdapter.Count));
                     ViewPagerChild.PageMargin = (int)(12 * Resources.DisplayMetrics.Density);
                     ViewPagerChild.SetOnPageChangeListener(this);
-                    if (GetViewwPagerPosition != -1)
+                    if (GetViewPagerPosition != -1)
                     {
-                        ViewPagerChild.SetCurrentItem(GetViewwPagerPosition, true);
+                        ViewPagerChild.SetCurrentItem(GetViewPagerPosition, true);
                     }
 
 
-                    UpdateAcademyInfo(GetViewwPagerPosition);
+                    UpdateAcademyInfo(GetViewPagerPosition);
                 }
             }
             else
@@ -685,7 +685,7 @@ namespace IManager_Native.Droid.Parent_Activity
         {
             RunOnUiThread(() =>
             {
-                GetViewwPagerPosition = position;
+                GetViewPagerPosition = position;
                 SetIndicator(position);
                 UpdateAcademyInfo(position);
             });
@@ -857,10 +857,10 @@ namespace IManager_Native.Droid.Parent_Activity
             }
         }
 
-        public void UpdateChildData(string puchMessage)
+        public void UpdateChildData(string pushMessage)
         {
             List<string> contentOne = new List<string>();
-            contentOne = puchMessage.Split(new string[] { "\r\n" }, StringSplitOptions.None).ToList();
+            contentOne = pushMessage.Split(new string[] { "\r\n" }, StringSplitOptions.None).ToList();
 
             if (contentOne.Count != 0)
             {

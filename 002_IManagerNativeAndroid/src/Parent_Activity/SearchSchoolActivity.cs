@@ -179,18 +179,18 @@ namespace IManager_Native.Droid.Parent_Activity
 
         public void UpdateChildInfo(Academy academy)
         {
-            string axademyString = JsonConvert.SerializeObject(academy);
+            string academyString = JsonConvert.SerializeObject(academy);
             switch (GetActivityName)
             {
                 case "Login":
                     Intent intent_Insert = new Intent(this, typeof(InsertChildInfoActivity));
-                    intent_Insert.PutExtra("Academy", axademyString);
+                    intent_Insert.PutExtra("Academy", academyString);
                     StartActivity(intent_Insert);
                     IManagerApplication.RootApplication.StartIntentAnimation(this);
                     break;
                 case "ChildManager":
                     Intent intent_Child = new Intent(this, typeof(AddChildActivity));
-                    intent_Child.PutExtra("Academy", axademyString);
+                    intent_Child.PutExtra("Academy", academyString);
                     StartActivityForResult(intent_Child, 1);
                     IManagerApplication.RootApplication.StartIntentAnimation(this);
                     break;

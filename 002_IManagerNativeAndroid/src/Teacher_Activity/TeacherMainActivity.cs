@@ -320,10 +320,10 @@ namespace IManager_Native.Droid.Teacher_Activity
 
         private void ImageViewCommonTitle_Click(object sender, EventArgs e)
         {
-            ReSetChildDataTaskStart();
+            ResetChildDataTaskStart();
         }
 
-        private async void ReSetChildDataTaskStart()
+        private async void ResetChildDataTaskStart()
         {
             var t = System.Threading.Tasks.Task.Run(() =>
             {

@@ -4,34 +4,34 @@ namespace IManager_Native.Droid.Utill
 {
     public static class ConvertDayOfWeek
     {
-        public static string DayOfWeak(DateTime now)
+        public static string DayOfWeek(DateTime now)
         {
-            string strWeak = "";
+            string strWeek = "";
             switch (now.DayOfWeek)
             {
-                case DayOfWeek.Monday:
-                    strWeak = "월";
+                case System.DayOfWeek.Monday:
+                    strWeek = "월";
                     break;
-                case DayOfWeek.Tuesday:
-                    strWeak = "화";
+                case System.DayOfWeek.Tuesday:
+                    strWeek = "화";
                     break;
-                case DayOfWeek.Wednesday:
-                    strWeak = "수";
+                case System.DayOfWeek.Wednesday:
+                    strWeek = "수";
                     break;
-                case DayOfWeek.Thursday:
-                    strWeak = "목";
+                case System.DayOfWeek.Thursday:
+                    strWeek = "목";
                     break;
-                case DayOfWeek.Friday:
-                    strWeak = "금";
+                case System.DayOfWeek.Friday:
+                    strWeek = "금";
                     break;
-                case DayOfWeek.Saturday:
-                    strWeak = "토";
+                case System.DayOfWeek.Saturday:
+                    strWeek = "토";
                     break;
-                case DayOfWeek.Sunday:
-                    strWeak = "일";
+                case System.DayOfWeek.Sunday:
+                    strWeek = "일";
                     break;   
             }
-            return strWeak;
+            return strWeek;
         }
 
 

@@ -129,7 +129,7 @@ namespace IManager_Native.Droid.Parent_Activity.ParentMainActivityResources
             TextViewChildNameTitle.Text = listChild[position].ChildData.Name;
 
 
-            TextViewToday.Text = $"{DateTime.Now.ToString("yyyy년 MM월 dd일")} {Utill.ConvertDayOfWeek.DayOfWeak(DateTime.Now)}요일";
+            TextViewToday.Text = $"{DateTime.Now.ToString("yyyy년 MM월 dd일")} {Utill.ConvertDayOfWeek.DayOfWeek(DateTime.Now)}요일";
 
 
             //출발 상태

@@ -94,7 +94,7 @@ namespace IManager_Native.Droid.Teacher_Activity.TeacherMainActivityResource
         void ShowChildInfo(object sender, EventArgs e, int position)
         {
             string temp = JsonConvert.SerializeObject(listChildData[position]);
-            Intent intent = new Intent(teacherMainActivity.ApplicationContext, typeof(ChidInfoDialogActivity));
+            Intent intent = new Intent(teacherMainActivity.ApplicationContext, typeof(ChildInfoDialogActivity));
             intent.PutExtra("ChildInfo", temp);
             teacherMainActivity.StartActivity(intent);
         }
