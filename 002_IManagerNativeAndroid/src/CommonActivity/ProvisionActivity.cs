@@ -41,12 +41,12 @@ namespace IManager_Native.Droid.CommonActivity
         //이용약관
         ScrollView ScrollViewProvision;
         TextView TextViewProvisionTitle;
-        WebView TextViewProvision;
+        WebView WebViewProvision;
 
         //개인정보취급방침
         ScrollView ScrollViewPersonalInformation;
         TextView TextViewPersonalInformationTitle;
-        WebView TextViewPersonalInformation;
+        WebView WebViewPersonalInformation;
 
         PAS_GET_AGREEMENT_ACK PacketACK;
 
@@ -104,9 +104,9 @@ namespace IManager_Native.Droid.CommonActivity
             InitTopLayout();
 
             TextViewProvisionTitle = FindViewById<TextView>(Resource.Id.TextView_Provision_Title);
-            TextViewProvision = FindViewById<WebView> (Resource.Id.TextView_Provision);
+            WebViewProvision = FindViewById<WebView> (Resource.Id.TextView_Provision);
             TextViewPersonalInformationTitle = FindViewById<TextView>(Resource.Id.TextView_PersonalInformation_Title);
-            TextViewPersonalInformation = FindViewById<WebView>(Resource.Id.TextView_PersonalInformation);
+            WebViewPersonalInformation = FindViewById<WebView>(Resource.Id.TextView_PersonalInformation);
             ScrollViewProvision = FindViewById<ScrollView>(Resource.Id.ScrollView_Provision);
             ScrollViewPersonalInformation = FindViewById<ScrollView>(Resource.Id.ScrollView_PersonalInformation);
 
@@ -129,11 +129,11 @@ namespace IManager_Native.Droid.CommonActivity
 
             PacketACK.PersonalInformation = PacketACK.PersonalInformation.Replace("\\n", "");
             PacketACK.PersonalInformation = PacketACK.PersonalInformation.Replace("\\t", "");
-            TextViewProvision.LoadData(PacketACK.Terms, "text/html; charset=UTF-8", null);
+            WebViewProvision.LoadData(PacketACK.Terms, "text/html; charset=UTF-8", null);
 
             //개인정보 취급방침
             TextViewPersonalInformationTitle.Text = "개인정보 수집 및 이용동의";
-            TextViewPersonalInformation.LoadData(PacketACK.PersonalInformation, "text/html; charset=UTF-8", null);
+            WebViewPersonalInformation.LoadData(PacketACK.PersonalInformation, "text/html; charset=UTF-8", null);
         }
         
         /// <summary>

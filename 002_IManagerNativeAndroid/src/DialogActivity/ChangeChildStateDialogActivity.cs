@@ -28,14 +28,14 @@ namespace IManager_Native.Droid.DialogActivity
             RequestWindowFeature(WindowFeatures.NoTitle);
 
 
-            WindowManagerLayoutParams m_winlp = new WindowManagerLayoutParams();
-            m_winlp.Flags = WindowManagerFlags.DimBehind;
-            m_winlp.DimAmount = 0.6f;
+            WindowManagerLayoutParams lp = new WindowManagerLayoutParams();
+            lp.Flags = WindowManagerFlags.DimBehind;
+            lp.DimAmount = 0.6f;
 
             Window.AddFlags(WindowManagerFlags.BlurBehind);
             Window.SetBackgroundDrawable(new Android.Graphics.Drawables.ColorDrawable(Android.Graphics.Color.ParseColor("#4D000000")));
             Window.SetDimAmount(0.6f);
-            Window.Attributes = m_winlp;
+            Window.Attributes = lp;
 
             SetContentView(Resource.Layout.ChangeChildStateDialog);
 

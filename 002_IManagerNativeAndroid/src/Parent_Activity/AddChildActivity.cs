@@ -115,11 +115,11 @@ namespace IManager_Native.Droid.Parent_Activity
             {
                 if (taskResult.Result == ErrorType.SUCCESS)
                 {
-                    Intent CN = new Intent(this, typeof(CommonDialogActivity));
-                    CN.PutExtra("Title", "아이 추가 완료");
-                    CN.PutExtra("Message", "관리자 승인 후 아이가 추가됩니다");
+                    Intent intent = new Intent(this, typeof(CommonDialogActivity));
+                    intent.PutExtra("Title", "아이 추가 완료");
+                    intent.PutExtra("Message", "관리자 승인 후 아이가 추가됩니다");
 
-                    StartActivityForResult(CN, 0);
+                    StartActivityForResult(intent, 0);
                 }
             }
         }
@@ -138,11 +138,11 @@ namespace IManager_Native.Droid.Parent_Activity
 
             if (EditTextBirthday.Text.Length != 8 || !DateTime.TryParseExact(EditTextBirthday.Text, "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out _))
             {
-                Intent CN = new Intent(this, typeof(CommonDialogActivity));
-                CN.PutExtra("Title", "생일 입력");
-                CN.PutExtra("Message", "생일을 다시 입력해주세요 (ex.20181225)");
+                Intent intent = new Intent(this, typeof(CommonDialogActivity));
+                intent.PutExtra("Title", "생일 입력");
+                intent.PutExtra("Message", "생일을 다시 입력해주세요 (ex.20181225)");
 
-                StartActivity(CN);
+                StartActivity(intent);
                 return null;
             }
             else
@@ -194,17 +194,17 @@ namespace IManager_Native.Droid.Parent_Activity
                     return;
                 }
 
-                Intent IN = new Intent();
-                IN.SetType("image/*");
-                IN.SetAction(Intent.ActionGetContent);
-                StartActivityForResult(Intent.CreateChooser(IN, "Select Picture"), 1000);
+                Intent intent = new Intent();
+                intent.SetType("image/*");
+                intent.SetAction(Intent.ActionGetContent);
+                StartActivityForResult(Intent.CreateChooser(intent, "Select Picture"), 1000);
             }
             else
             {
-                Intent IN = new Intent();
-                IN.SetType("image/*");
-                IN.SetAction(Intent.ActionGetContent);
-                StartActivityForResult(Intent.CreateChooser(IN, "Select Picture"), 1000);
+                Intent intent = new Intent();
+                intent.SetType("image/*");
+                intent.SetAction(Intent.ActionGetContent);
+                StartActivityForResult(Intent.CreateChooser(intent, "Select Picture"), 1000);
             }
         }
         void InitCommonTop()

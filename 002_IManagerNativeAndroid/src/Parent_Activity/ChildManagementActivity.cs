@@ -164,19 +164,19 @@ namespace IManager_Native.Droid.Parent_Activity
 
                 GetRecyclerViewPosition = position;
 
-                Intent IN = new Intent();
-                IN.SetType("image/*");
-                IN.SetAction(Intent.ActionOpenDocument);
-                StartActivityForResult(Intent.CreateChooser(IN, "Select Picture"), 1000);
+                Intent intent = new Intent();
+                intent.SetType("image/*");
+                intent.SetAction(Intent.ActionOpenDocument);
+                StartActivityForResult(Intent.CreateChooser(intent, "Select Picture"), 1000);
             }
             else
             {
                 GetRecyclerViewPosition = position;
 
-                Intent IN = new Intent();
-                IN.SetType("image/*");
-                IN.SetAction(Intent.ActionOpenDocument);
-                StartActivityForResult(Intent.CreateChooser(IN, "Select Picture"), 1000);
+                Intent intent = new Intent();
+                intent.SetType("image/*");
+                intent.SetAction(Intent.ActionOpenDocument);
+                StartActivityForResult(Intent.CreateChooser(intent, "Select Picture"), 1000);
             }                
         }
 

@@ -448,38 +448,38 @@ namespace IManager_Native.Droid.Parent_Activity
             }
             else
             {
-                List<string> contentOne = new List<string>();
-                contentOne = pushPacket.Body.Split(new string[] { "\n" }, StringSplitOptions.None).ToList();
+                List<string> messageLines = new List<string>();
+                messageLines = pushPacket.Body.Split(new string[] { "\n" }, StringSplitOptions.None).ToList();
 
                 int result = 0;
-                int alergyIndex = 0;
+                int childIndex = 0;
 
                 foreach (var target in ListChildData)
                 {
-                    string data = contentOne.Find(t => t.Contains(target.ChildData.Name));
+                    string data = messageLines.Find(t => t.Contains(target.ChildData.Name));
                     if (!string.IsNullOrEmpty(data))
                     {
-                        alergyIndex = ListChildData.IndexOf(target);
-                        if (ListChildData[alergyIndex].ChildData.TodayState == ChildCheckState.Absence)
+                        childIndex = ListChildData.IndexOf(target);
+                        if (ListChildData[childIndex].ChildData.TodayState == ChildCheckState.Absence)
                         {
-                            ListChildData[alergyIndex].ChildData.TodayState = ChildCheckState.ParentOK;
-                            PSA_MESSAGE_NOT pushPa = new PSA_MESSAGE_NOT();
-                            pushPa.Title = "비상 상황 발생";
-                            pushPa.Body = "출결 오류 사고가 발생했습니다. 원에 문의 바랍니다.";
-                            pushPa.ImageUri = "https://cdn.pixabay.com/photo/2017/10/17/07/51/siren-2859791_960_720.png";
-                            pushPa.UseImage = true;
-                            IManagerApplication.RootApplication.ShowImageNotification(pushPa);
+                            ListChildData[childIndex].ChildData.TodayState = ChildCheckState.ParentOK;
+                            PSA_MESSAGE_NOT emergencyPacket = new PSA_MESSAGE_NOT();
+                            emergencyPacket.Title = "비상 상황 발생";
+                            emergencyPacket.Body = "출결 오류 사고가 발생했습니다. 원에 문의 바랍니다.";
+                            emergencyPacket.ImageUri = "https://cdn.pixabay.com/photo/2017/10/17/07/51/siren-2859791_960_720.png";
+                            emergencyPacket.UseImage = true;
+                            IManagerApplication.RootApplication.ShowImageNotification(emergencyPacket);
                             break;
                         }
                         else
-                            ListChildData[alergyIndex].ChildData.TodayState = ChildCheckState.TeacherOK;
+                            ListChildData[childIndex].ChildData.TodayState = ChildCheckState.TeacherOK;
                         result += 1;
                     }
                 }
 
                 if (result != 0)
                 {
-                    if (ListChildData[alergyIndex].ChildData.TodayState == ChildCheckState.Absence)
+                    if (ListChildData[childIndex].ChildData.TodayState == ChildCheckState.Absence)
                     {
                         IManagerApplication.RootApplication.ShowNotification("등원확인", "선생님이 아이를 결석처리를 하였습니다");
                     }
@@ -644,14 +644,14 @@ namespace IManager_Native.Droid.Parent_Activity
                 var rel = new RelativeLayout(this);
                 rel.Id = i + 1;
 
-                RelativeLayout.LayoutParams jaga = new RelativeLayout.LayoutParams(indicatorSizeDevice, indicatorSizeDevice);
-                jaga.AddRule(LayoutRules.CenterVertical);
+                RelativeLayout.LayoutParams layoutParams = new RelativeLayout.LayoutParams(indicatorSizeDevice, indicatorSizeDevice);
+                layoutParams.AddRule(LayoutRules.CenterVertical);
 
                 if (i != 0)
                 {
-                    jaga.AddRule(LayoutRules.RightOf, rel.Id - 1);
+                    layoutParams.AddRule(LayoutRules.RightOf, rel.Id - 1);
                 }
-                rel.LayoutParameters = jaga;
+                rel.LayoutParameters = layoutParams;
 
 
 
@@ -859,19 +859,19 @@ namespace IManager_Native.Droid.Parent_Activity
 
         public void UpdateChildData(string pushMessage)
         {
-            List<string> contentOne = new List<string>();
-            contentOne = pushMessage.Split(new string[] { "\r\n" }, StringSplitOptions.None).ToList();
+            List<string> messageLines = new List<string>();
+            messageLines = pushMessage.Split(new string[] { "\r\n" }, StringSplitOptions.None).ToList();
 
-            if (contentOne.Count != 0)
+            if (messageLines.Count != 0)
             {
-                string data = contentOne.Find(t => t.Contains("오류"));
+                string data = messageLines.Find(t => t.Contains("오류"));
                 if (string.IsNullOrEmpty(data))
                 {
                     foreach (var target in ListChildData)
                     {
-                        for (int i = 0; i < contentOne.Count; i++)
+                        for (int i = 0; i < messageLines.Count; i++)
                         {
-                            if (contentOne[i].Contains(target.ChildData.Name))
+                            if (messageLines[i].Contains(target.ChildData.Name))
                             {
                                 target.ChildData.TodayState = ChildCheckState.TeacherOK;
                             }

@@ -28,16 +28,16 @@ namespace IManager_Native.Droid.Utill
 
         public bool OnResourceReady(Object p0, Object p1, ITarget p2, Bumptech.Glide.Load.DataSource p3, bool p4)
         {
-            Bitmap bt = ((p0 as Android.Graphics.Drawables.BitmapDrawable).Bitmap) as Android.Graphics.Bitmap;
+            Bitmap bitmap = ((p0 as Android.Graphics.Drawables.BitmapDrawable).Bitmap) as Android.Graphics.Bitmap;
 
             switch (Mode)
             {
                 case Mode.AddChild:
                     {
-                        System.IO.MemoryStream st = new System.IO.MemoryStream();
-                        bt.Compress(Bitmap.CompressFormat.Jpeg, 100, st);
-                        byte[] a = st.ToArray();
-                        string strEncoded = System.Convert.ToBase64String(a);
+                        System.IO.MemoryStream stream = new System.IO.MemoryStream();
+                        bitmap.Compress(Bitmap.CompressFormat.Jpeg, 100, stream);
+                        byte[] bytes = stream.ToArray();
+                        string strEncoded = System.Convert.ToBase64String(bytes);
 
 
                         addChildActivity.UpdateString(strEncoded, RealImagePath);
@@ -45,20 +45,20 @@ namespace IManager_Native.Droid.Utill
                     }
                 case Mode.InsertChild:
                     {
-                        System.IO.MemoryStream st = new System.IO.MemoryStream();
-                        bt.Compress(Bitmap.CompressFormat.Jpeg, 100, st);
-                        byte[] a = st.ToArray();
-                        string strEncoded = System.Convert.ToBase64String(a);
+                        System.IO.MemoryStream stream = new System.IO.MemoryStream();
+                        bitmap.Compress(Bitmap.CompressFormat.Jpeg, 100, stream);
+                        byte[] bytes = stream.ToArray();
+                        string strEncoded = System.Convert.ToBase64String(bytes);
 
                         insertChildInfoActivity.UpdateString(strEncoded, RealImagePath);
                         break;
                     }
                 case Mode.ChildManager:
                     {
-                        System.IO.MemoryStream st = new System.IO.MemoryStream();
-                        bt.Compress(Bitmap.CompressFormat.Jpeg, 100, st);
-                        byte[] a = st.ToArray();
-                        string strEncoded = System.Convert.ToBase64String(a);
+                        System.IO.MemoryStream stream = new System.IO.MemoryStream();
+                        bitmap.Compress(Bitmap.CompressFormat.Jpeg, 100, stream);
+                        byte[] bytes = stream.ToArray();
+                        string strEncoded = System.Convert.ToBase64String(bytes);
 
                         childManagementActivity.UpdateString(strEncoded, RealImagePath);
                         break;

@@ -8,23 +8,23 @@ namespace IManager_Native.Droid.Utill
 {
     public class ViewPagerMargin : Java.Lang.Object, ViewPager.IPageTransformer
     {
-        ViewPager viewPagerRank;
+        ViewPager viewPager;
         AppCompatActivity ParentActivity;
         int itemCount;
-        public ViewPagerMargin(ViewPager viewPagerRank, AppCompatActivity ParentActivity, int itemCount)
+        public ViewPagerMargin(ViewPager viewPager, AppCompatActivity ParentActivity, int itemCount)
         {
-            this.viewPagerRank = viewPagerRank;
+            this.viewPager = viewPager;
             this.ParentActivity = ParentActivity;
             this.itemCount = itemCount;
         }
 
         public void TransformPage(View page, float position)
         {
-            if (viewPagerRank.CurrentItem == 0)
+            if (viewPager.CurrentItem == 0)
             {
                 page.TranslationX = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, 10, ParentActivity.Resources.DisplayMetrics);
             }
-            else if (viewPagerRank.CurrentItem + 1 == itemCount)
+            else if (viewPager.CurrentItem + 1 == itemCount)
             {
                 page.TranslationX = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, -10, ParentActivity.Resources.DisplayMetrics);
             }
@@ -34,7 +34,7 @@ namespace IManager_Native.Droid.Utill
             }
 
 
-            Log.Debug("", $"viewPagerRank.CurrentItem = {viewPagerRank.CurrentItem}");
+            Log.Debug("", $"viewPager.CurrentItem = {viewPager.CurrentItem}");
         }
     }
 }

@@ -93,9 +93,9 @@ namespace IManager_Native.Droid.Teacher_Activity.TeacherMainActivityResource
 
         void ShowChildInfo(object sender, EventArgs e, int position)
         {
-            string temp = JsonConvert.SerializeObject(listChildData[position]);
+            string childInfo = JsonConvert.SerializeObject(listChildData[position]);
             Intent intent = new Intent(teacherMainActivity.ApplicationContext, typeof(ChildInfoDialogActivity));
-            intent.PutExtra("ChildInfo", temp);
+            intent.PutExtra("ChildInfo", childInfo);
             teacherMainActivity.StartActivity(intent);
         }
 
