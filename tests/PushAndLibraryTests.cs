@@ -30,7 +30,7 @@ namespace IManager.Tests
         static string ServerPicture()
         {
             UserData.UserUID = 3;
-            return PacketManager.UpdateChildInfo(2, "이바다", new DateTime(2018, 7, 21), true, 1, Png4x3, "png", "").PictureUri;
+            return PacketManager.UpdateChildInfo(2, "이바다", new DateTime(2018, 7, 21), true, PictureType.Binary, Png4x3, "png", "").PictureUri;
         }
 
         [Fact]

@@ -37,7 +37,7 @@ namespace IManager_Native.Droid
             RootApplication = this;
 
             // 안드로이드 8.0 이상은 채널이 있어야 알림이 뜬다
-            if ((int)Build.VERSION.SdkInt >= 26)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 var channel = new NotificationChannel(ChannelId, "아이 매니저", NotificationImportance.Default);
                 var notificationManager = (NotificationManager)GetSystemService(Context.NotificationService);

@@ -280,7 +280,7 @@ namespace IManager_Native.Droid.CommonActivity
             else if (IsAutoLogin == true)
             {
                 IsAutoLogin = false;
-                Glide.With(this).Load(2130837665).Into(ImageViewAutoLoginCheck);
+                Glide.With(this).Load(Resource.Drawable.menu_common_join_radio_no).Into(ImageViewAutoLoginCheck);
             }
         }
 

@@ -121,7 +121,7 @@ namespace IManager_Native.Droid.DialogActivity
             string stringUri = "";
             Intent intent;
 
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 if (ContextCompat.CheckSelfPermission(this, Android.Manifest.Permission.CallPhone) != Permission.Granted)
                 {

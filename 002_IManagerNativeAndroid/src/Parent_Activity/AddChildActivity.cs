@@ -46,7 +46,7 @@ namespace IManager_Native.Droid.Parent_Activity
         bool IsChildPhoto;
 
         string ConvertChildPhoto = "";
-        int PictureType = -1;
+        PictureType PictureType = PictureType.Unknown;
         string ExtraSuffix = "";
 
         CommonData.Data.Academy AcademyData;
@@ -127,10 +127,10 @@ namespace IManager_Native.Droid.Parent_Activity
         PAS_UPDATE_CHILD_ACK UpdateChild()
         {
             if (IsChildPhoto == true)
-                PictureType = 1;
+                PictureType = PictureType.Binary;
             else
             {
-                PictureType = -1;
+                PictureType = PictureType.Unknown;
                 ConvertChildPhoto = "";
             }
 
@@ -179,7 +179,7 @@ namespace IManager_Native.Droid.Parent_Activity
         void CheckPermission()
         {
 
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 var write = ContextCompat.CheckSelfPermission(this, Android.Manifest.Permission.WriteExternalStorage);
                 var read = ContextCompat.CheckSelfPermission(this, Android.Manifest.Permission.ReadExternalStorage);

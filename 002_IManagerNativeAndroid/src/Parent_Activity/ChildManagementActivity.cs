@@ -152,7 +152,7 @@ namespace IManager_Native.Droid.Parent_Activity
         {
             ImageViewChildPhotoDummy = imageViewChildPhoto;
 
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 var read = ContextCompat.CheckSelfPermission(this, Android.Manifest.Permission.ReadExternalStorage);
 
@@ -283,7 +283,7 @@ namespace IManager_Native.Droid.Parent_Activity
 
         PAS_UPDATE_CHILD_ACK UpdateChildInfo()
         {
-            var taskResult = PacketManager.UpdateChildInfo(ListChildData[GetRecyclerViewPosition].ChildData.ChildUid, ListChildData[GetRecyclerViewPosition].ChildData.Name, ListChildData[GetRecyclerViewPosition].ChildData.Birth, true, 1, ListChildData[GetRecyclerViewPosition].ChildData.PictureUri, ExtraSuffix, "");
+            var taskResult = PacketManager.UpdateChildInfo(ListChildData[GetRecyclerViewPosition].ChildData.ChildUid, ListChildData[GetRecyclerViewPosition].ChildData.Name, ListChildData[GetRecyclerViewPosition].ChildData.Birth, true, CommonData.PictureType.Binary, ListChildData[GetRecyclerViewPosition].ChildData.PictureUri, ExtraSuffix, "");
 
             return taskResult;
         }

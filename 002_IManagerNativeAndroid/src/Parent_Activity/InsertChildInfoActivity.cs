@@ -349,15 +349,15 @@ namespace IManager_Native.Droid.Parent_Activity
 
         PAS_UPDATE_CHILD_ACK UpdateChild()
         {
-            int ChildPhoto = -1;
+            PictureType pictureType = PictureType.Unknown;
 
             if (IsChildPhoto)
             {
-                ChildPhoto = 1;
+                pictureType = PictureType.Binary;
             }
             else
             {
-                ChildPhoto = -1;
+                pictureType = PictureType.Unknown;
                 ConvertChildPhoto = "";
             }
 
@@ -372,7 +372,7 @@ namespace IManager_Native.Droid.Parent_Activity
             }
 
             PAS_UPDATE_CHILD_ACK packet = PacketManager.UpdateChildInfo(-1, EditTextChildName.Text, convertBirthDay,
-                IsChildPhoto, ChildPhoto, ConvertChildPhoto, ExtraSuffix, "");
+                IsChildPhoto, pictureType, ConvertChildPhoto, ExtraSuffix, "");
 
             return packet;
         }

@@ -206,7 +206,7 @@ namespace IManager_Native.Droid.Parent_Activity
         {
             if (ListChildData.Count != 0)
             {
-                if ((int)Build.VERSION.SdkInt >= 21)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                 {
                     Android.Content.PM.Permission permission = ContextCompat.CheckSelfPermission(this, Manifest.Permission.CallPhone);
 
@@ -721,7 +721,7 @@ namespace IManager_Native.Droid.Parent_Activity
             switch (requestCode)
             {
                 case 0:
-                    if ((int)resultCode == -1)
+                    if (resultCode == Result.Ok)
                     {
                         Intent intent = new Intent(this, typeof(CommonActivity.LoginActivity));
                         intent.PutExtra("IsLogout", true);
@@ -731,7 +731,7 @@ namespace IManager_Native.Droid.Parent_Activity
                     }
                     break;
                 case 1:
-                    if ((int)resultCode == -1)
+                    if (resultCode == Result.Ok)
                     {
                         ListChildData[0].ChildData.TodayState = ChildCheckState.GotoSchool;
                         //차량 등원을 먼저 누르고
@@ -740,7 +740,7 @@ namespace IManager_Native.Droid.Parent_Activity
                     }
                     break;
                 case 2:
-                    if ((int)resultCode == -1)
+                    if (resultCode == Result.Ok)
                     {
                         ListChildData[0].ChildData.TodayState = ChildCheckState.Absence;
                         PacketManager.UpdateChildState(ListChildData[0].ChildData.ChildUid, ChildCheckState.Absence);
@@ -748,7 +748,7 @@ namespace IManager_Native.Droid.Parent_Activity
                     }
                     break;
                 case 3:
-                    if ((int)resultCode == -1)
+                    if (resultCode == Result.Ok)
                     {
                         int position = data.GetIntExtra("ViewPagerPosition", 0);
                         ListChildData[position].IsChecked = true;
@@ -759,7 +759,7 @@ namespace IManager_Native.Droid.Parent_Activity
                     }
                     break;
                 case 4:
-                    if ((int)resultCode == -1)
+                    if (resultCode == Result.Ok)
                     {
                         int position = data.GetIntExtra("ViewPagerPosition", 0);
                         ListChildData[position].IsChecked = true;
@@ -770,7 +770,7 @@ namespace IManager_Native.Droid.Parent_Activity
                     }
                     break;
                 case 5:
-                    if((int)resultCode == -1)
+                    if (resultCode == Result.Ok)
                     {
                         bool isUpdate = data.GetBooleanExtra("UpdateList", false);
                         if (isUpdate)

@@ -89,7 +89,7 @@ namespace IManager_Native.Droid.Utill
 
                 try
                 {
-                    if ((int)Build.VERSION.SdkInt >= 26)
+                    if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
                     {
                         var notificationBuilder = new Android.Support.V4.App.NotificationCompat.Builder(this)
                             .SetSmallIcon(Resource.Drawable.custom_small_21)
@@ -117,7 +117,7 @@ namespace IManager_Native.Droid.Utill
                         Android.Support.V4.App.NotificationCompat.WearableExtender wearableExtender = new Android.Support.V4.App.NotificationCompat.WearableExtender();
                         notificationBuilder.Extend(wearableExtender);
                     }
-                    else if ((int)Build.VERSION.SdkInt >= 21)
+                    else if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                     {
                         var notificationBuilder = new Android.Support.V4.App.NotificationCompat.Builder(this)
                             .SetSmallIcon(Resource.Drawable.custom_small_21)
@@ -146,7 +146,7 @@ namespace IManager_Native.Droid.Utill
                         Android.Support.V4.App.NotificationCompat.WearableExtender wearableExtender = new Android.Support.V4.App.NotificationCompat.WearableExtender();
                         notificationBuilder.Extend(wearableExtender);
                     }
-                    else if ((int)Build.VERSION.SdkInt < 21)
+                    else if (Build.VERSION.SdkInt < BuildVersionCodes.Lollipop)
                     {
                         var notificationBuilder = new Notification.Builder(this);
                         notificationBuilder.SetSmallIcon(Resource.Drawable.custom_small)
@@ -184,7 +184,7 @@ namespace IManager_Native.Droid.Utill
 
                 try
                 {
-                    if ((int)Build.VERSION.SdkInt >= 26)
+                    if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
                     {
                         var notificationBuilder = new Android.Support.V4.App.NotificationCompat.Builder(this)
                             .SetSmallIcon(Resource.Drawable.custom_small_21)
@@ -229,7 +229,7 @@ namespace IManager_Native.Droid.Utill
 
                         notificationBuilder.Extend(wearableExtender);
                     }
-                    else if ((int)Build.VERSION.SdkInt >= 21)
+                    else if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                     {
                         var notificationBuilder = new Android.Support.V4.App.NotificationCompat.Builder(this)
                             .SetSmallIcon(Resource.Drawable.custom_small_21)
@@ -274,7 +274,7 @@ namespace IManager_Native.Droid.Utill
 
                         notificationBuilder.Extend(wearableExtender);
                     }
-                    else if ((int)Build.VERSION.SdkInt < 21)
+                    else if (Build.VERSION.SdkInt < BuildVersionCodes.Lollipop)
                     {
                         var notificationBuilder = new Notification.Builder(this);
                         notificationBuilder.SetSmallIcon(Resource.Drawable.custom_small)

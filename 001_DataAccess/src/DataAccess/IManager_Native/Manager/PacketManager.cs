@@ -62,7 +62,7 @@ namespace IManager_Native.Manager
             });
 
         public static PAS_UPDATE_CHILD_ACK UpdateChildInfo(int childUid, string name, DateTime birth, bool isPicture,
-            int pictureType, string picture, string pictureSuffix, string memo) =>
+            PictureType pictureType, string picture, string pictureSuffix, string memo) =>
             Post<PAS_UPDATE_CHILD_ACK>(ReqPacketList.PAS_UPDATE_CHILD_REQ, new PAS_UPDATE_CHILD_REQ
             {
                 UserUid = UserData.UserUID,
@@ -70,7 +70,7 @@ namespace IManager_Native.Manager
                 Name = name,
                 Birth = birth,
                 IsPicture = isPicture,
-                PictureType = (PictureType)pictureType,
+                PictureType = pictureType,
                 Picture = picture,
                 PictureSuffix = pictureSuffix,
                 Memo = memo,
