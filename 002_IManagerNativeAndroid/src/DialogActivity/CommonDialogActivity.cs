@@ -51,8 +51,8 @@ namespace IManager_Native.Droid.DialogActivity
             DisplayMetrics dm = Resources.DisplayMetrics;
             int temp = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, 70, Resources.DisplayMetrics);
             //전체 화면에서 여백 제거 Width, Height
-            Window.Attributes.Width = (int)Resources.DisplayMetrics.WidthPixels;
-            Window.Attributes.Height = (int)Resources.DisplayMetrics.HeightPixels;
+            Window.Attributes.Width = Resources.DisplayMetrics.WidthPixels;
+            Window.Attributes.Height = Resources.DisplayMetrics.HeightPixels;
 
             InitSetting();
             InitView();

@@ -40,7 +40,7 @@ namespace IManager_Native.Droid.Parent_Activity
     using System.Linq;
     using System.Threading.Tasks;
 
-    [global::Android.App.ActivityAttribute(Label = "아이 매니저", Icon = "@drawable/icon", Theme = "@style/MainTheme", ConfigurationChanges = ((global::Android.Content.PM.ConfigChanges)(global::Android.Content.PM.ConfigChanges.Orientation | global::Android.Content.PM.ConfigChanges.ScreenSize | global::Android.Content.PM.ConfigChanges.KeyboardHidden)), ScreenOrientation = global::Android.Content.PM.ScreenOrientation.Portrait)]
+    [Activity(Label = "아이 매니저", Icon = "@drawable/icon", Theme = "@style/MainTheme", ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize | ConfigChanges.KeyboardHidden, ScreenOrientation = ScreenOrientation.Portrait)]
     public class ParentMainActivity : AppCompatActivity, ViewPager.IOnPageChangeListener
     {
         private RelativeLayout RelativeLayoutTopParent;
@@ -128,7 +128,7 @@ namespace IManager_Native.Droid.Parent_Activity
             PacketManager.SendToken(1);
             ParentACK = await Task.Run(() => ParentMainDataCheckTask());
 
-            ErrorType result = ParentACK == null ? ErrorType.Unknown : (ErrorType)ParentACK.Result;
+            ErrorType result = ParentACK == null ? ErrorType.Unknown : ParentACK.Result;
 
             if (result == ErrorType.Success)
             {
@@ -498,7 +498,7 @@ namespace IManager_Native.Droid.Parent_Activity
             ListChildData = new List<MobileChildData>();
             ParentACK = await Task.Run(()=> ParentMainDataCheckTask());
 
-            ErrorType result = ParentACK == null ? ErrorType.Unknown : (ErrorType)ParentACK.Result;
+            ErrorType result = ParentACK == null ? ErrorType.Unknown : ParentACK.Result;
             if(result == ErrorType.Success)
             {
                 ListChildData = new List<MobileChildData>();
@@ -787,7 +787,7 @@ namespace IManager_Native.Droid.Parent_Activity
         {
             ParentACK = await Task.Run(() => ParentMainDataCheckTask());
 
-            ErrorType result = ParentACK == null ? ErrorType.Unknown : (ErrorType)ParentACK.Result;
+            ErrorType result = ParentACK == null ? ErrorType.Unknown : ParentACK.Result;
             if (result == ErrorType.Success)
             {
                 ListChildData = new List<MobileChildData>();

@@ -200,7 +200,7 @@ namespace IManager_Native.Droid.Teacher_Activity
             RelativeLayoutMenuParent = IncludeMenu.FindViewById<RelativeLayout>(Resource.Id.RelativeLayoutMenuParent);
 
             //Animation
-            IncludeMenu.Animate().TranslationX(-(((Android.Content.Context)this).Resources.DisplayMetrics.WidthPixels)).WithLayer();
+            IncludeMenu.Animate().TranslationX(-Resources.DisplayMetrics.WidthPixels).WithLayer();
 
             RelativeLayoutChildManager = IncludeMenu.FindViewById<RelativeLayout>(Resource.Id.RelativeLayoutChildManager);
             TextViewChildManager = IncludeMenu.FindViewById<TextView>(Resource.Id.TextViewChildManager);
@@ -285,7 +285,7 @@ namespace IManager_Native.Droid.Teacher_Activity
 
         private void RelativeLayoutLogout_Click(object sender, EventArgs e)
         {
-            IncludeMenu.Animate().TranslationX(-(((Android.Content.Context)this).Resources.DisplayMetrics.WidthPixels)).WithLayer();
+            IncludeMenu.Animate().TranslationX(-Resources.DisplayMetrics.WidthPixels).WithLayer();
 
             Intent i = new Intent(this, typeof(CommonDialogActivity));
             i.PutExtra("Title", "로그아웃");
@@ -362,7 +362,7 @@ namespace IManager_Native.Droid.Teacher_Activity
 
             if (!isOpen)
             {
-                IncludeMenu.Animate().TranslationX(-(((Android.Content.Context)this).Resources.DisplayMetrics.WidthPixels)).WithLayer();
+                IncludeMenu.Animate().TranslationX(-Resources.DisplayMetrics.WidthPixels).WithLayer();
             }
             else if (isOpen == open)
             {

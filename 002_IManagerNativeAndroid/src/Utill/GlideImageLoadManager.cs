@@ -28,7 +28,7 @@ namespace IManager_Native.Droid.Utill
 
         public bool OnResourceReady(Object p0, Object p1, ITarget p2, Bumptech.Glide.Load.DataSource p3, bool p4)
         {
-            Bitmap bitmap = ((p0 as Android.Graphics.Drawables.BitmapDrawable).Bitmap) as Android.Graphics.Bitmap;
+            Bitmap bitmap = (p0 as Android.Graphics.Drawables.BitmapDrawable).Bitmap;
 
             switch (Mode)
             {
