@@ -115,11 +115,6 @@ namespace Android.Webkit
         internal string Html;
         public void LoadData(string data, string mimeType, string encoding) { Html = data; }
     }
-
-    public class MimeTypeMap : Java.Lang.Object
-    {
-        public static MimeTypeMap Singleton { get; } = new MimeTypeMap();
-    }
 }
 
 namespace Android.Text

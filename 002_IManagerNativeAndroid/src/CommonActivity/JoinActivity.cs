@@ -183,12 +183,11 @@ namespace IManager_Native.Droid.CommonActivity
         {
             IManagerApplication.RootApplication.ProgressStart(this, "잠시만 기다려주세요");
 
-            Task<PAS_CREATE_ACCOUNT_ACK> _Task = Task.Run(() => Join());
-            PAS_CREATE_ACCOUNT_ACK t = await _Task;
+            PAS_CREATE_ACCOUNT_ACK packet = await Task.Run(() => Join());
 
             IManagerApplication.RootApplication.progressOFF();
 
-            if (t.Result == ErrorType.SUCCESS)
+            if (packet.Result == ErrorType.SUCCESS)
             {
                 SetResult(Result.Ok);
                 this.Finish();
@@ -262,12 +261,11 @@ namespace IManager_Native.Droid.CommonActivity
         {
             IManagerApplication.RootApplication.ProgressStart(this, "잠시만 기다려주세요");
 
-            Task<PAS_CHECK_EMAIL_ACK> _Task = Task.Run(() => CheckID());
-            PAS_CHECK_EMAIL_ACK t = await _Task;
+            PAS_CHECK_EMAIL_ACK packet = await Task.Run(() => CheckID());
 
             IManagerApplication.RootApplication.progressOFF();
 
-            if (t.Result == ErrorType.SUCCESS)
+            if (packet.Result == ErrorType.SUCCESS)
             {
                 IsIDCheck = true;
                 IManagerApplication.RootApplication.ShowToast(this, "사용가능한 아이디 입니다");

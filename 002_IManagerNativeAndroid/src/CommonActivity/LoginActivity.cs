@@ -160,8 +160,7 @@ namespace IManager_Native.Droid.CommonActivity
 
         async void Login()
         {
-            Task<PAS_LOGIN_ACK> _Task = Task.Run(() => LoginStart());
-            PAS_LOGIN_ACK t = await _Task;
+            await Task.Run(() => LoginStart());
 
             if (LoginACK == null)
             {
@@ -177,8 +176,7 @@ namespace IManager_Native.Droid.CommonActivity
                 {
                     UserData.UserUID = LoginACK.UserUid;
 
-                    string s = EditTextID.Text.ToUpper();
-                    if(s.Contains("ALDETRA"))
+                    if (EditTextID.Text.ToUpper().Contains("ALDETRA"))
                     {
                         UserData.IsAldetra = true;
                     }
@@ -239,9 +237,7 @@ namespace IManager_Native.Droid.CommonActivity
 
         PAS_GET_USER_CHILD_ACK ParentMainDataCheckTask()
         {
-            var _task = PacketManager.ParentChildInfo();
-                        
-            return _task;
+            return PacketManager.ParentChildInfo();
         }
 
         PAS_LOGIN_ACK LoginStart()

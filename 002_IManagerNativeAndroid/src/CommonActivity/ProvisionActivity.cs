@@ -63,12 +63,7 @@ namespace IManager_Native.Droid.CommonActivity
         async void GetAgreementDataTask()
         {
             //이용약관 정보를 가지고 옴
-            var task = Task.Run(() =>
-            {
-                return GetAgreement();
-            });
-
-            PacketACK = await task;
+            PacketACK = await Task.Run(() => GetAgreement());
 
             if (PacketACK != null && PacketACK.Result == ErrorType.Success)
             {
@@ -92,8 +87,7 @@ namespace IManager_Native.Droid.CommonActivity
         /// <returns></returns>
         PAS_GET_AGREEMENT_ACK GetAgreement()
         {
-            PAS_GET_AGREEMENT_ACK ack = PacketManager.GetAgreeMent();
-            return ack;
+            return PacketManager.GetAgreeMent();
         }
 
         /// <summary>

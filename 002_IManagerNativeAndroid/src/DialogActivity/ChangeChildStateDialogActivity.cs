@@ -41,8 +41,6 @@ namespace IManager_Native.Droid.DialogActivity
 
             SetFinishOnTouchOutside(false);
 
-            Android.Util.DisplayMetrics dm = Resources.DisplayMetrics;
-            int mWidth = (int)Android.Util.TypedValue.ApplyDimension(Android.Util.ComplexUnitType.Px, 70, Resources.DisplayMetrics);
 
 
             Window.Attributes.Width = Resources.DisplayMetrics.WidthPixels;

@@ -60,8 +60,6 @@ namespace IManager_Native.Droid.DialogActivity
             SetContentView(Resource.Layout.check_child_info_dialog_layout);
             SetFinishOnTouchOutside(false);
 
-            DisplayMetrics dm = Resources.DisplayMetrics;
-            int temp = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, 70, Resources.DisplayMetrics);
             //전체 화면에서 여백 제거 Width, Height
             Window.Attributes.Width = Resources.DisplayMetrics.WidthPixels;
             Window.Attributes.Height = Resources.DisplayMetrics.HeightPixels;

@@ -107,9 +107,7 @@ namespace IManager_Native.Droid.Parent_Activity
 
         async void InsertChildDataTask()
         {
-            var updateChildTask = Task.Run(() => { return UpdateChild(); });
-
-            PAS_UPDATE_CHILD_ACK taskResult = await updateChildTask;
+            PAS_UPDATE_CHILD_ACK taskResult = await Task.Run(() => UpdateChild());
 
             if (taskResult != null)
             {
@@ -157,9 +155,7 @@ namespace IManager_Native.Droid.Parent_Activity
                 }
             }            
 
-            var taskResult = PacketManager.UpdateChildInfo(-1, EditTextChildName.Text, ValueDateTime, IsChildPhoto, PictureType, ConvertChildPhoto, ExtraSuffix, "");
-
-            return taskResult;
+            return PacketManager.UpdateChildInfo(-1, EditTextChildName.Text, ValueDateTime, IsChildPhoto, PictureType, ConvertChildPhoto, ExtraSuffix, "");
         }
         
         
@@ -267,7 +263,6 @@ namespace IManager_Native.Droid.Parent_Activity
                         var PhotoUri = Android.Net.Uri.Parse(PhotoPath);
                         string RealFilePath = GetRealFilePathUtill.getPath(this, PhotoUri);
 
-                        MimeTypeMap mimeTypeMap = Android.Webkit.MimeTypeMap.Singleton;
                         ExtraSuffix = System.IO.Path.GetExtension(RealFilePath).Replace(".", "");
                         int Size = (int)(250 * this.Resources.DisplayMetrics.Density);
 

@@ -208,7 +208,6 @@ namespace IManager_Native.Droid.Parent_Activity
                         var PhotoUri = Android.Net.Uri.Parse(PhotoPath);
                         string RealFilePath = GetRealFilePathUtill.getPath(this, PhotoUri);
 
-                        MimeTypeMap mimeTypeMap = Android.Webkit.MimeTypeMap.Singleton;
                         ExtraSuffix = System.IO.Path.GetExtension(RealFilePath).Replace(".", "");
                         int Size = (int)(250 * this.Resources.DisplayMetrics.Density);
                                                                         
@@ -225,9 +224,7 @@ namespace IManager_Native.Droid.Parent_Activity
         async void UpdateMainChildData()
         {
             IManagerApplication.RootApplication.ProgressStart(this, "아이 정보를 가져오고 있어요");
-            var workParentMainDataCheckTask = Task.Run(() => { return ParentMainDataCheckTask(); });  //부모 정보 가져오는 테스크
-
-            PAS_GET_USER_CHILD_ACK taskResult = await workParentMainDataCheckTask;
+            PAS_GET_USER_CHILD_ACK taskResult = await Task.Run(() => ParentMainDataCheckTask());  //부모 정보 가져오는 테스크
 
             if (taskResult.Result == CommonData.ErrorType.SUCCESS)
             {
@@ -256,18 +253,14 @@ namespace IManager_Native.Droid.Parent_Activity
         }
         PAS_GET_USER_CHILD_ACK ParentMainDataCheckTask()
         {
-            var taskResult = PacketManager.ParentChildInfo();
-
-            return taskResult;
+            return PacketManager.ParentChildInfo();
         }
 
         public async void UpdateString(string convertPhoto , string realImagePath)
         {
             IManagerApplication.RootApplication.ProgressStart(this, "정보를 업데이트 하고있어요");
             ListChildData[GetRecyclerViewPosition].ChildData.PictureUri = convertPhoto;
-            var changePhotoTask = Task.Run(() => { return UpdateChildInfo(); });            
-
-            PAS_UPDATE_CHILD_ACK taskResult = await changePhotoTask;
+            PAS_UPDATE_CHILD_ACK taskResult = await Task.Run(() => UpdateChildInfo());
 
             if (taskResult.Result == CommonData.ErrorType.SUCCESS)
             {
@@ -283,9 +276,7 @@ namespace IManager_Native.Droid.Parent_Activity
 
         PAS_UPDATE_CHILD_ACK UpdateChildInfo()
         {
-            var taskResult = PacketManager.UpdateChildInfo(ListChildData[GetRecyclerViewPosition].ChildData.ChildUid, ListChildData[GetRecyclerViewPosition].ChildData.Name, ListChildData[GetRecyclerViewPosition].ChildData.Birth, true, CommonData.PictureType.Binary, ListChildData[GetRecyclerViewPosition].ChildData.PictureUri, ExtraSuffix, "");
-
-            return taskResult;
+            return PacketManager.UpdateChildInfo(ListChildData[GetRecyclerViewPosition].ChildData.ChildUid, ListChildData[GetRecyclerViewPosition].ChildData.Name, ListChildData[GetRecyclerViewPosition].ChildData.Birth, true, CommonData.PictureType.Binary, ListChildData[GetRecyclerViewPosition].ChildData.PictureUri, ExtraSuffix, "");
         }
 
         public static Bitmap RotateBitmap(Bitmap bitmap, int orientation)

@@ -225,7 +225,6 @@ namespace IManager_Native.Droid.Parent_Activity
                         var uri = Android.Net.Uri.Parse(uriPath);
 
                         string RealImagePath = GetRealFilePathUtill.getPath(this, uri);
-                        MimeTypeMap mimeTypeMap = MimeTypeMap.Singleton;
 
                         ExtraSuffix = System.IO.Path.GetExtension(RealImagePath).Replace(".", "");
 
@@ -268,16 +267,9 @@ namespace IManager_Native.Droid.Parent_Activity
         #region UpdateTask
         async void UpdateSchoolInfoTask()
         {
-            var task_updateSchool = Task.Run(() =>
-            {
-                return UpdateSchool();
-            });
+            var packet = await Task.Run(() => UpdateSchool());
 
-            var result_updateSchool = await task_updateSchool;
-            var packet = result_updateSchool;
-            var errorType = packet?.Result;
-
-            if (errorType == ErrorType.None)
+            if (packet?.Result == ErrorType.None)
             {
                 UpdateParentInfoTask();
             }
@@ -290,22 +282,14 @@ namespace IManager_Native.Droid.Parent_Activity
 
         PAS_UPDATE_PARENT_ACADMEY_ACK UpdateSchool()
         {
-            PAS_UPDATE_PARENT_ACADMEY_ACK packet = PacketManager.UpdateSchool(AcademyData);
-            return packet;
+            return PacketManager.UpdateSchool(AcademyData);
         }
 
         async void UpdateParentInfoTask()
         {
-            var task_updateParent = Task.Run(() =>
-            {
-                return UpdateParent();
-            });
+            var packet = await Task.Run(() => UpdateParent());
 
-            var result_updateParent = await task_updateParent;
-            var packet = result_updateParent;
-            var errorType = packet?.Result;
-
-            if (errorType == ErrorType.None)
+            if (packet?.Result == ErrorType.None)
             {
                 UpdateChildInfoTask();
             }
@@ -318,19 +302,11 @@ namespace IManager_Native.Droid.Parent_Activity
 
         async void UpdateChildInfoTask()
         {
-            var task_updateChild = Task.Run(() =>
-            {
-                return UpdateChild();
-            });
-            var result_updateChild = await task_updateChild;
-
-            PAS_UPDATE_CHILD_ACK packet = result_updateChild;
+            PAS_UPDATE_CHILD_ACK packet = await Task.Run(() => UpdateChild());
             IManagerApplication.RootApplication.progressOFF();
             if (packet != null)
             {
-                var errorType = packet.Result;
-
-                if (errorType == ErrorType.None)
+                if (packet.Result == ErrorType.None)
                 {
                     Intent intent_parent = new Intent(this, typeof(ParentMainActivity));
                     StartActivity(intent_parent);
@@ -371,17 +347,14 @@ namespace IManager_Native.Droid.Parent_Activity
                 convertBirthDay = Convert.ToDateTime(string.Format("{0}.{1}.{2}", year, month, date));
             }
 
-            PAS_UPDATE_CHILD_ACK packet = PacketManager.UpdateChildInfo(-1, EditTextChildName.Text, convertBirthDay,
+            return PacketManager.UpdateChildInfo(-1, EditTextChildName.Text, convertBirthDay,
                 IsChildPhoto, pictureType, ConvertChildPhoto, ExtraSuffix, "");
-
-            return packet;
         }
 
         PAS_UPDATE_PARENT_INFO_ACK UpdateParent()
         {
-            PAS_UPDATE_PARENT_INFO_ACK packet = PacketManager.UpdateParentInfo(EditTextMomName.Text, EditTextMomPhoneNumber.Text,
+            return PacketManager.UpdateParentInfo(EditTextMomName.Text, EditTextMomPhoneNumber.Text,
                 EditTextFatherName.Text, EditTextFatherPhoneNumber.Text);
-            return packet;
         }
         #endregion
 

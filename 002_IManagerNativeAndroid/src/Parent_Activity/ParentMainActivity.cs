@@ -448,8 +448,7 @@ namespace IManager_Native.Droid.Parent_Activity
             }
             else
             {
-                List<string> messageLines = new List<string>();
-                messageLines = pushPacket.Body.Split(new string[] { "\n" }, StringSplitOptions.None).ToList();
+                List<string> messageLines = pushPacket.Body.Split(new string[] { "\n" }, StringSplitOptions.None).ToList();
 
                 int result = 0;
                 int childIndex = 0;
@@ -859,8 +858,7 @@ namespace IManager_Native.Droid.Parent_Activity
 
         public void UpdateChildData(string pushMessage)
         {
-            List<string> messageLines = new List<string>();
-            messageLines = pushMessage.Split(new string[] { "\r\n" }, StringSplitOptions.None).ToList();
+            List<string> messageLines = pushMessage.Split(new string[] { "\r\n" }, StringSplitOptions.None).ToList();
 
             if (messageLines.Count != 0)
             {

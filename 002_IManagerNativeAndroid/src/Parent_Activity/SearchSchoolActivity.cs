@@ -126,17 +126,10 @@ namespace IManager_Native.Droid.Parent_Activity
         async void GetSchoolListTask()
         {
             IManagerApplication.RootApplication.ProgressStart(this ,"잠시만 기다려주세요");
-            var task_search = System.Threading.Tasks.Task.Run(() =>
-            {
-                return Search();
-            });
-            var result_search = await task_search;
-
-            PAS_SEARCH_ACADEMY_ACK packet = result_search;
+            PAS_SEARCH_ACADEMY_ACK packet = await System.Threading.Tasks.Task.Run(() => Search());
             IManagerApplication.RootApplication.progressOFF();
 
-            var errorType = packet.Result;
-            if (errorType == ErrorType.None)
+            if (packet.Result == ErrorType.None)
             {
                 if(packet.ListAcademy.Count == 0)
                 {
@@ -155,8 +148,7 @@ namespace IManager_Native.Droid.Parent_Activity
 
         PAS_SEARCH_ACADEMY_ACK Search()
         {
-            PAS_SEARCH_ACADEMY_ACK packet = PacketManager.SearchAcademy(EditTextSchoolName.Text);
-            return packet;
+            return PacketManager.SearchAcademy(EditTextSchoolName.Text);
         }
 
         public bool OnKey(View v, [GeneratedEnum] Keycode keyCode, KeyEvent e)

@@ -177,13 +177,11 @@ namespace IManager_Native.Droid.Teacher_Activity
         {
             EditTextInputManager.HideSoftInputFromWindow(EditTextChildName.WindowToken, 0);
 
-            List<MobileChildData> tempData = new List<MobileChildData>();
-            tempData = ListChildData.FindAll(t => t.ChildData.Name.Contains(EditTextChildName.Text)).ToList();
+            List<MobileChildData> tempData = ListChildData.FindAll(t => t.ChildData.Name.Contains(EditTextChildName.Text)).ToList();
 
             if (tempData.Count != 0)
             {
                 IsSearch = true;
-                RecyclerViewChildListAdapter = null;
                 RecyclerViewChildListAdapter = new TeacherMainAdapter(this, tempData, ImageLoadManager);
                 RecyclerViewChildList.SetAdapter(RecyclerViewChildListAdapter);
             }
@@ -325,12 +323,7 @@ namespace IManager_Native.Droid.Teacher_Activity
 
         private async void ResetChildDataTaskStart()
         {
-            var t = System.Threading.Tasks.Task.Run(() =>
-            {
-                ResetChildState();
-            });
-
-            await t;
+            await System.Threading.Tasks.Task.Run(() => ResetChildState());
         }
 
         private void ResetChildState()
@@ -358,13 +351,11 @@ namespace IManager_Native.Droid.Teacher_Activity
         /// </summary>
         void UpdateMenu(object sender, EventArgs e, bool isOpen)
         {
-            bool open = true;
-
             if (!isOpen)
             {
                 IncludeMenu.Animate().TranslationX(-Resources.DisplayMetrics.WidthPixels).WithLayer();
             }
-            else if (isOpen == open)
+            else if (isOpen)
             {
                 IncludeMenu.Animate().TranslationX(0).WithLayer();
                 IncludeMenu.Visibility = ViewStates.Visible;
@@ -448,12 +439,7 @@ namespace IManager_Native.Droid.Teacher_Activity
         {
             IManagerApplication.RootApplication.ProgressStart(this, "정보를 전송 중 입니다");
 
-            var t = System.Threading.Tasks.Task.Run(() =>
-            {
-                UpdateChildState();
-            });
-
-            await t;
+            await System.Threading.Tasks.Task.Run(() => UpdateChildState());
 
             IManagerApplication.RootApplication.progressOFF();
         }
@@ -510,7 +496,6 @@ namespace IManager_Native.Droid.Teacher_Activity
             if(IsSearch)
             {
                 IsSearch = false;
-                RecyclerViewChildListAdapter = null;
                 RecyclerViewChildListAdapter = new TeacherMainAdapter(this, ListChildData, ImageLoadManager);
                 RecyclerViewChildList.SetAdapter(RecyclerViewChildListAdapter);
             }

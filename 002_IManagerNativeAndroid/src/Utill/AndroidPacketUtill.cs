@@ -12,9 +12,7 @@ namespace IManager_Native.Droid.Utill
         public async static Task<PAS_LOGIN_ACK> Login(string id, string password)
         {
             Uri server = new Uri(IManager_Native.Manager.PacketManager.Server);
-            string strIp = server.Host;
-            int nPort = server.Port;
-            string url = $"{server.Scheme}://{strIp}:{nPort}/ON_{CommonData.Utill.Enum.ReqPacketList.PAS_LOGIN_REQ}.aspx";
+            string url = $"{server.Scheme}://{server.Host}:{server.Port}/ON_{CommonData.Utill.Enum.ReqPacketList.PAS_LOGIN_REQ}.aspx";
             Square.OkHttp3.OkHttpClient client = new Square.OkHttp3.OkHttpClient();
             Org.Json.JSONObject json = new Org.Json.JSONObject();
             try
@@ -29,15 +27,11 @@ namespace IManager_Native.Droid.Utill
             Square.OkHttp3.MediaType MEDIA_TYPE = Square.OkHttp3.MediaType.Parse("application/json");
             Square.OkHttp3.RequestBody body = Square.OkHttp3.RequestBody.Create(MEDIA_TYPE, json.ToString()); // new way
             Square.OkHttp3.Request request = new Square.OkHttp3.Request.Builder().Url(url).Post(body).Build();
-            var e = await client.NewCall(request).ExecuteAsync();
-            var response = e;
+            var response = await client.NewCall(request).ExecuteAsync();
             var responsebody = await response.Body().StringAsync();
 
-            string strJson = responsebody;
-            strJson = IManager_Native.Utill.GZipManager.UnZip(strJson);
-            PAS_LOGIN_ACK packet = JsonConvert.DeserializeObject<PAS_LOGIN_ACK>(strJson);
-            
-           return packet;
+            string strJson = IManager_Native.Utill.GZipManager.UnZip(responsebody);
+            return JsonConvert.DeserializeObject<PAS_LOGIN_ACK>(strJson);
         }
     }
 }

@@ -42,7 +42,6 @@ namespace IManager_Native.Droid.Utill
 
         void SendNotificationNormal(CommonData.Packet.PSA_MESSAGE_NOT packet)
         {
-            bool UseImage = true;
             try
             {
                 if(packet != null)
@@ -51,7 +50,7 @@ namespace IManager_Native.Droid.Utill
                     {
                         NotImageInPushMessage(packet);
                     }
-                    else if (packet.UseImage == UseImage)
+                    else if (packet.UseImage)
                     {
                         if (string.IsNullOrEmpty(packet.ImageUri) == false)
                         {

@@ -8,38 +8,32 @@ namespace IManager_Native.Droid.Utill
     {
         public static TextView TextView(View view)
         {
-            TextView tv = view.FindViewById<TextView>(Resource.Id.CommonDialogView_MainTitle);
-            return tv;
+            return view.FindViewById<TextView>(Resource.Id.CommonDialogView_MainTitle);
         }
 
         public static ImageView ImageViewMain(View view)
         {
-            ImageView tv = view.FindViewById<ImageView>(Resource.Id.CommonDialogView_titleImage);
-            return tv;
+            return view.FindViewById<ImageView>(Resource.Id.CommonDialogView_titleImage);
         }
 
         public static ImageView ImageViewLeft(View view)
         {
-            ImageView tv = view.FindViewById<ImageView>(Resource.Id.CommonDialogView_LeftImage);
-            return tv;
+            return view.FindViewById<ImageView>(Resource.Id.CommonDialogView_LeftImage);
         }
 
         public static Button ButtonLeft(View view)
         {
-            Button btn = view.FindViewById<Button>(Resource.Id.CommonDialogView_SubButton);
-            return btn;
+            return view.FindViewById<Button>(Resource.Id.CommonDialogView_SubButton);
         }
 
         public static Button ButtonRight(View view)
         {
-            Button btn = view.FindViewById<Button>(Resource.Id.CommonDialogView_MainButton);
-            return btn;
+            return view.FindViewById<Button>(Resource.Id.CommonDialogView_MainButton);
         }
 
         public static ImageView ImageViewRight(View view)
         {
-            ImageView tv = view.FindViewById<ImageView>(Resource.Id.CommonDialogView_RightImage);
-            return tv;
+            return view.FindViewById<ImageView>(Resource.Id.CommonDialogView_RightImage);
         }
     }
 

@@ -101,7 +101,6 @@ namespace IManager_Native.Droid.Teacher_Activity.TeacherMainActivityResource
 
         void CheckNotHereChild(object sender, EventArgs e, RecycleViewHolder viewHolder)
         {
-            bool isActivate = true;
             viewHolder.IsCheckChild = false;
 
             if (!viewHolder.IsNotHereChild)
@@ -114,7 +113,7 @@ namespace IManager_Native.Droid.Teacher_Activity.TeacherMainActivityResource
                 listChildData[viewHolder.Position].IsChecked = true;
                 teacherMainActivity.CheckChild(listChildData);
             }
-            else if (viewHolder.IsNotHereChild == isActivate)
+            else if (viewHolder.IsNotHereChild)
             {
                 viewHolder.IsNotHereChild = false;
                 imageLoadManager.Load(Resource.Drawable.teacher_unclick).Into(viewHolder.ImageViewNotHereChild);
@@ -128,7 +127,6 @@ namespace IManager_Native.Droid.Teacher_Activity.TeacherMainActivityResource
 
         void CheckChild(object sender, EventArgs e, RecycleViewHolder viewHolder)
         {
-            bool isActivate = true;
             viewHolder.IsNotHereChild = false;
 
             if (!viewHolder.IsCheckChild)
@@ -141,7 +139,7 @@ namespace IManager_Native.Droid.Teacher_Activity.TeacherMainActivityResource
                 listChildData[viewHolder.Position].IsChecked = true;
                 teacherMainActivity.CheckChild(listChildData);
             }
-            else if (viewHolder.IsCheckChild == isActivate)
+            else if (viewHolder.IsCheckChild)
             {
                 viewHolder.IsCheckChild = false;
                 imageLoadManager.Load(Resource.Drawable.teacher_unclick).Into(viewHolder.ImageViewCheckChild);
