@@ -87,7 +87,7 @@ namespace IManager_Native.Droid.CommonActivity
         /// <returns></returns>
         PAS_GET_AGREEMENT_ACK GetAgreement()
         {
-            return PacketManager.GetAgreeMent();
+            return PacketManager.GetAgreement();
         }
 
         /// <summary>

@@ -101,8 +101,8 @@ namespace IManager_Native.Droid.Parent_Activity.ChildManagementActivityResource
 
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
         {
-            LayoutInflater itemView = LayoutInflater.From(parent.Context);
-            View v = itemView.Inflate(Resource.Layout.ChildManagementItem, parent, false);
+            LayoutInflater inflater = LayoutInflater.From(parent.Context);
+            View v = inflater.Inflate(Resource.Layout.ChildManagementItem, parent, false);
 
             RecycleViewHolder viewHolder = new RecycleViewHolder(v);
             viewHolder.ButtonPhoto.Click += delegate { UpdatePhoto(null, null, viewHolder.Position, viewHolder.ImageViewChildPhoto); };

@@ -16,7 +16,7 @@ namespace IManager_Native.Droid.Parent_Activity.ParentAddChildActivityResources
             public TextView TextViewSchoolTitle;
             public ImageView ImageViewDirector;
             public ImageView ImageViewPhone;
-            public TextView TextViewDicrectorName;
+            public TextView TextViewDirectorName;
             public TextView TextViewPhoneNumber;
             public Button ButtonCheckAll;
             public bool IsClick = false;
@@ -27,7 +27,7 @@ namespace IManager_Native.Droid.Parent_Activity.ParentAddChildActivityResources
                 TextViewSchoolTitle = itemView.FindViewById<TextView>(Resource.Id.TextViewSchoolTitle);
                 ImageViewDirector = itemView.FindViewById<ImageView>(Resource.Id.ImageViewDirector);
                 ImageViewPhone = itemView.FindViewById<ImageView>(Resource.Id.ImageViewPhone);
-                TextViewDicrectorName = itemView.FindViewById<TextView>(Resource.Id.TextViewDicrectorName);
+                TextViewDirectorName = itemView.FindViewById<TextView>(Resource.Id.TextViewDicrectorName);
                 TextViewPhoneNumber = itemView.FindViewById<TextView>(Resource.Id.TextViewPhoneNumber);
                 ButtonCheckAll = itemView.FindViewById<Button>(Resource.Id.ButtonCheckAll);
             }
@@ -48,7 +48,7 @@ namespace IManager_Native.Droid.Parent_Activity.ParentAddChildActivityResources
         {
             RecycleViewHolder Holder = holder as RecycleViewHolder;
             Holder.TextViewSchoolTitle.Text = listSchoolData[position].Name;
-            Holder.TextViewDicrectorName.Text = listSchoolData[position].OwnerName;
+            Holder.TextViewDirectorName.Text = listSchoolData[position].OwnerName;
             Holder.TextViewPhoneNumber.Text = listSchoolData[position].Phone;
 
             Holder.IsClick = false;
@@ -59,8 +59,8 @@ namespace IManager_Native.Droid.Parent_Activity.ParentAddChildActivityResources
 
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
         {
-            LayoutInflater itemView = LayoutInflater.From(parent.Context);
-            View v = itemView.Inflate(Resource.Layout.ParentAddChild_item, parent, false);
+            LayoutInflater inflater = LayoutInflater.From(parent.Context);
+            View v = inflater.Inflate(Resource.Layout.ParentAddChild_item, parent, false);
 
             RecycleViewHolder viewHolder = new RecycleViewHolder(v);
             viewHolder.ButtonCheckAll.Click += delegate { UpdateChildInfo(null, null, viewHolder.Position); };

@@ -40,7 +40,7 @@ namespace IManager_Native.Manager
         public static PAS_CHECK_EMAIL_ACK CheckID(string email) =>
             Post<PAS_CHECK_EMAIL_ACK>(ReqPacketList.PAS_CHECK_EMAIL_REQ, new PAS_CHECK_EMAIL_REQ { Email = email });
 
-        public static PAS_GET_AGREEMENT_ACK GetAgreeMent() =>
+        public static PAS_GET_AGREEMENT_ACK GetAgreement() =>
             Post<PAS_GET_AGREEMENT_ACK>(ReqPacketList.PAS_GET_AGREEMENT_REQ, new PAS_GET_AGREEMENT_REQ());
 
         public static PAS_SEARCH_ACADEMY_ACK SearchAcademy(string name) =>

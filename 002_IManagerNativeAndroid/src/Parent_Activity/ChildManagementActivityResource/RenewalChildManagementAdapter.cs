@@ -7,13 +7,13 @@ using IManager_Native.Data;
 
 namespace IManager_Native.Droid.Parent_Activity.ChildManagementActivityResource
 {
-    public class RenewalChildManageMentAdapter : BaseAdapter<MobileChildData>
+    public class RenewalChildManagementAdapter : BaseAdapter<MobileChildData>
     {
         ChildManagementActivity childManagementActivity;
         List<MobileChildData> listChildData;
         Bumptech.Glide.RequestManager glideLoadManager;
 
-        public RenewalChildManageMentAdapter(ChildManagementActivity childManagementActivity, List<MobileChildData> listChildData, Bumptech.Glide.RequestManager glideLoadManager)
+        public RenewalChildManagementAdapter(ChildManagementActivity childManagementActivity, List<MobileChildData> listChildData, Bumptech.Glide.RequestManager glideLoadManager)
         {
             this.childManagementActivity = childManagementActivity;
             this.listChildData = listChildData;
@@ -36,8 +36,8 @@ namespace IManager_Native.Droid.Parent_Activity.ChildManagementActivityResource
             ListViewHolder holder = null;
             if (view == null)
             {
-                LayoutInflater v = LayoutInflater.From(childManagementActivity.BaseContext);
-                view = v.Inflate(Resource.Layout.ChildManagementRenawalItem, null);
+                LayoutInflater inflater = LayoutInflater.From(childManagementActivity.BaseContext);
+                view = inflater.Inflate(Resource.Layout.ChildManagementRenawalItem, null);
                 holder = new ListViewHolder();
                 holder.Index = position;
                 
@@ -49,7 +49,7 @@ namespace IManager_Native.Droid.Parent_Activity.ChildManagementActivityResource
                 holder.TextViewSchool = view.FindViewById<TextView>(Resource.Id.TextViewSchool);
 
                 ListViewHolder createdHolder = holder;
-                holder.ButtonPhoto.Click += delegate { GetChildPhotoGalley(null, null, createdHolder.Index); };
+                holder.ButtonPhoto.Click += delegate { GetChildPhotoGallery(null, null, createdHolder.Index); };
 
                 view.Tag = holder;
 
@@ -85,7 +85,7 @@ namespace IManager_Native.Droid.Parent_Activity.ChildManagementActivityResource
             return view;
         }
 
-        private void GetChildPhotoGalley(object sender, EventArgs e, int position)
+        private void GetChildPhotoGallery(object sender, EventArgs e, int position)
         {
             Android.Util.Log.Debug("", $"Click Position : {position}");
         }
