@@ -5,9 +5,9 @@ using Xunit;
 
 namespace IManager.Tests
 {
-    /// <summary>The teacher's jobs on TeacherMainActivity, through the device after the seed teacher logs in.</summary>
+    /// <summary>What the teacher does on TeacherMainActivity, through the device after the seed teacher logs in.</summary>
     [Collection("Server")]
-    public class TeacherJobsTests
+    public class TeacherTests
     {
         static string[] Teacher(params string[] commands) => Phone.LogIn("teacher@imanager.test", "teach123").Concat(commands).ToArray();
 

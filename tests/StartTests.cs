@@ -5,7 +5,7 @@ namespace IManager.Tests
 {
     /// <summary>Intro, login, auto-login, join and terms, through the device as a user starts the app.</summary>
     [Collection("Server")]
-    public class StartJobsTests
+    public class StartTests
     {
         [Fact]
         public void IntroShowsItsLogoAndAnimationThenLogin()

@@ -8,7 +8,7 @@ namespace IManager.Tests
 {
     /// <summary>Search school, child registration, parent main, child management and add child, through the device.</summary>
     [Collection("Server")]
-    public class ParentJobsTests
+    public class ParentTests
     {
         const string Pager = "swipe viewPagerChild ", Menu = "tap CommonDialogView_SubButton";
 
