@@ -54,6 +54,21 @@ namespace IManager.Tests
         }
 
         [Fact]
+        public void PushWhoseRefreshIsRefusedKeepsTheChildrenShown()
+        {
+            using var phone = new Phone((request, state) =>
+            {
+                if (request.Contains("UPDATE_CHILD_CHECK_REQ"))
+                    state.Accounts.Single(a => a.UserUid == 3).AccountType = AccountType.TEACHER;   // mom2's next child list is refused
+            });
+            string screen = phone.Run(Phone.LogIn("mom2@imanager.test").Concat(new[]
+                { "tap ButtonGotoSchool", "tap ButtonOK", "wait 0.5", Push("등원확인", "이바다 등원"), "wait 1", "tap ButtonCallBus", "screen" }).ToArray());
+
+            Assert.Contains("TextViewChildNameTitle TextView \"이바다\"", screen.Substring(screen.LastIndexOf("ParentMainActivity")));
+            Assert.Contains("intent: android.intent.action.CALL tel:01033334444", screen);
+        }
+
+        [Fact]
         public void PushWithNoParentMainPostsAnInboxOrAPictureNotification()
         {
             using var phone = new Phone();

@@ -494,7 +494,6 @@ namespace IManager_Native.Droid.Parent_Activity
 
         private async void UpdateServerData()
         {
-            ListChildData = new List<MobileChildData>();
             ParentACK = await Task.Run(()=> ParentMainDataCheckTask());
 
             ErrorType result = ParentACK == null ? ErrorType.Unknown : ParentACK.Result;
