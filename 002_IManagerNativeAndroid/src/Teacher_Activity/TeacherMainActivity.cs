@@ -323,27 +323,26 @@ namespace IManager_Native.Droid.Teacher_Activity
 
         private async void ResetChildDataTaskStart()
         {
-            await System.Threading.Tasks.Task.Run(() => ResetChildState());
+            try
+            {
+                IManagerApplication.RootApplication.ProgressStart(this, "어린이집 정보를 가져오는 중 입니다");
+                await System.Threading.Tasks.Task.Run(() => InitSetting());
+                ResetChildState();
+            }
+            catch (Exception)
+            {
+                IManagerApplication.RootApplication.progressOFF();
+                IManagerApplication.RootApplication.ShowToast(this, "어린이집 정보를 가져오지 못 했어요\n다시 시도해주세요");
+            }
         }
 
         private void ResetChildState()
         {
-            RunOnUiThread(() =>
-            {
-                try
-                {
-                    RecyclerViewChildList.Visibility = ViewStates.Visible;
+            RecyclerViewChildList.Visibility = ViewStates.Visible;
 
-                    IsChecked = false;
-                    IManagerApplication.RootApplication.ProgressStart(this, "어린이집 정보를 가져오는 중 입니다");
-                    InitSetting();
-                    UpdateUI();
-                    SetRecyclerViewAdapter();
-                }
-                catch (Exception)
-                {
-                }
-            });
+            IsChecked = false;
+            UpdateUI();
+            SetRecyclerViewAdapter();
         }
 
         /// <summary>
