@@ -15,6 +15,7 @@ namespace IManager.Tests
 
             Assert.Contains("IntroActivity\n  - LinearLayout\n  ImageView_IntroLogo ImageView image Intro_Logo1\n  animation_view LottieAnimationView animation Intro.json", screen);
             Assert.Matches(@"\nLoginActivity\n(  .*\n)*$", screen);
+            Assert.DoesNotContain("LoginActivity", phone.Run("wait 0.5", "back", "wait 3", "screen"));   // left before the login
         }
 
         [Theory]
@@ -94,6 +95,25 @@ namespace IManager.Tests
             Assert.Equal(CommonData.AccountType.TEACHER, phone.Server.State.Accounts.Single(a => a.Email == "newmom@imanager.test").AccountType);
             Assert.Contains("\nTeacherMainActivity\n", screen);
             Assert.Contains("TextViewTotalChildCount TextView \"재원생 리스트 0명\"", screen);
+        }
+
+        [Fact]
+        public void JoinSaysWhyTheServerRefusedAndAsksForANewCheckAfterTheIdChanges()
+        {
+            // the id is taken by someone else right after its check said it was free
+            using var phone = new Phone((request, state) =>
+            {
+                if (request.Contains("CHECK_EMAIL_REQ"))
+                    state.Accounts.Add(new IManager.Server.AccountRecord { UserUid = 99, Email = "late@imanager.test" });
+            });
+            string screen = phone.Run(
+                "wait 4", "tap join_ButtonJoin", "type join_EditTextEmail late@imanager.test", "tap join_ButtonCheckID",
+                "type join_EditTextPassword abcdef", "type join_EditTextPasswordCheck abcdef", "type join_EditTextPhoneNumber 01055556666",
+                "tap joon_ButtonCheckProvision", "tap join_ButtonJoin", "wait 1",
+                "type join_EditTextEmail mom1@imanager.test", "tap join_ButtonJoin", "wait 1", "screen");
+
+            Assert.StartsWith("JoinActivity\n", screen);
+            Assert.Contains("toast: 사용가능한 아이디 입니다\ntoast: 이미 사용중인 아이디 입니다\ntoast: 아이디 중복확인을 해주세요 :)\n", screen);
         }
 
         [Fact]

@@ -79,5 +79,11 @@ namespace IManager_Native.Droid.CommonActivity
             TimerIntro.Start();
         }
 
+        protected override void OnDestroy()
+        {
+            TimerIntro.Dispose();
+            base.OnDestroy();
+        }
+
     }
 }

@@ -109,6 +109,8 @@ namespace IManager_Native.Droid.CommonActivity
                 CheckPasswordLength(sender, e, "Check");
             };
 
+            EditTextEmail.TextChanged += delegate { IsIDCheck = false; };
+
             EditTextInputManager = (InputMethodManager)GetSystemService(Context.InputMethodService);
 
             Glide.With(this).Load(Resource.Drawable.menu_common_radio_yes).
@@ -183,7 +185,8 @@ namespace IManager_Native.Droid.CommonActivity
         {
             IManagerApplication.RootApplication.ProgressStart(this, "잠시만 기다려주세요");
 
-            PAS_CREATE_ACCOUNT_ACK packet = await Task.Run(() => Join());
+            string email = EditTextEmail.Text, password = EditTextPassword.Text, phone = EditTextPhone.Text, pin = EditTextPin.Text;
+            PAS_CREATE_ACCOUNT_ACK packet = await Task.Run(() => Join(email, password, phone, pin));
 
             IManagerApplication.RootApplication.progressOFF();
 
@@ -193,14 +196,18 @@ namespace IManager_Native.Droid.CommonActivity
                 this.Finish();
                 IManagerApplication.RootApplication.FinishAnimation(this);
             }
+            else
+            {
+                IManagerApplication.RootApplication.ShowToast(this, SEnum.ErrorTypeToString(packet.Result));
+            }
         }
 
-        PAS_CREATE_ACCOUNT_ACK Join()
+        PAS_CREATE_ACCOUNT_ACK Join(string email, string password, string phone, string pin)
         {
-            var bPassword = System.Text.Encoding.UTF8.GetBytes(EditTextPassword.Text);
+            var bPassword = System.Text.Encoding.UTF8.GetBytes(password);
             string base64Password = System.Convert.ToBase64String(bPassword);
 
-            return PacketManager.Join(EditTextEmail.Text, base64Password, EditTextPhone.Text, EditTextPin.Text, JoinAccountType);
+            return PacketManager.Join(email, base64Password, phone, pin, JoinAccountType);
         }
 
         void InitTopLayout()
