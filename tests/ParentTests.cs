@@ -40,7 +40,7 @@ namespace IManager.Tests
             Assert.EndsWith("SearchSchool", s[0]);
             Assert.Contains("textViewSearchTitle TextView \"검색 결과(1)\"", s[2]);
             Assert.Contains("TextViewSchoolTitle TextView \"햇님어린이집\"", s[2]);
-            Assert.Contains("toast: 검색된 결과가 없습니다", s[3]);
+            Assert.Single(s[3].Split('\n'), line => line == "toast: 검색된 결과가 없습니다");   // one search a key press
             Assert.Contains("검색 결과(2)", s[4]);
             Assert.Contains("TextViewSchoolTitle TextView \"달님어린이집\"", s[4]);
             Assert.EndsWith("InsertChildInfo", s[4]);
@@ -55,17 +55,18 @@ namespace IManager.Tests
                 "type editTextSearchSchool 달님", "tap buttonSearch", "wait 0.5", "tap ButtonCheckAll",
                 "type editTextChildName 새싹", "type editTextBirthDay 201801", "type editTextMomName 엄마",
                 "type editTextMomPhoneNumber 01011112222", "type editTextFatherName 아빠", "screen",
-                "type editTextFatherPhoneNumber 01033334444", "tap buttonAddChildParent", "screen",
+                "type editTextFatherPhoneNumber 01033334444", "type editTextMomName", "screen", "type editTextMomName 엄마",
+                "tap buttonAddChildParent", "screen",
                 "type editTextBirthDay 20181305", "tap buttonAddChildParent", "type editTextBirthDay 20180105",
                 "tap buttonAddChildParent", "tap Button_CancelBt", "wait 1", "screen", "tap buttonPhoto", "pick " + Picture(phone), "wait 0.5",
                 "tap buttonAddChildParent", "screen", "tap Button_OkBt", "wait 1");
 
-            Assert.DoesNotContain("buttonAddChildParent", s[1]);
-            Assert.Contains("buttonAddChildParent Button \"등록하기\"\ntoast: 생일을 정확히 입력해주세요", s[2]);
+            Assert.DoesNotContain("buttonAddChildParent", s[1] + s[2]);   // not all filled, then one cleared
             Assert.Contains("buttonAddChildParent Button \"등록하기\"\ntoast: 생일을 정확히 입력해주세요", s[3]);
-            Assert.EndsWith("InsertChildInfo", s[2]);   // a cancelled confirm stays here
+            Assert.Contains("buttonAddChildParent Button \"등록하기\"\ntoast: 생일을 정확히 입력해주세요", s[4]);
+            Assert.EndsWith("InsertChildInfo", s[3]);   // a cancelled confirm stays here
             Assert.Contains("TextView_Child_Name TextView \"새싹\"\n  TextView_Child_Birthday TextView \"20180105\"\n  " +
-                "TextView_Mom_Info TextView \"엄마 | 01011112222\"\n  TextView_Father_Info TextView \"아빠 | 01033334444\"", s[4]);
+                "TextView_Mom_Info TextView \"엄마 | 01011112222\"\n  TextView_Father_Info TextView \"아빠 | 01033334444\"", s[5]);
 
             var state = phone.Server.State;
             var parent = state.Accounts.Single(a => a.Email == "new@imanager.test");
@@ -73,9 +74,9 @@ namespace IManager.Tests
             Assert.Equal((2, "엄마", "01033334444"), (parent.AcademyUid, parent.MotherName, parent.FatherPhone));
             Assert.Equal(("새싹", new DateTime(2018, 1, 5)), (child.Name, child.Birth));
             AssertJpeg(phone, child.PictureUri);
-            Assert.EndsWith("ParentMain", s[4]);
-            Assert.Contains("ImageViewSoloChildPhoto ImageView image " + child.PictureUri, s[5]);
-            Assert.Contains("TextViewSoloSchoolNameTitle TextView \"달님어린이집\\n별빛반\"\n  TextViewSoloChildNameTitle TextView \"새싹\"", s[5]);
+            Assert.EndsWith("ParentMain", s[5]);
+            Assert.Contains("ImageViewSoloChildPhoto ImageView image " + child.PictureUri, s[6]);
+            Assert.Contains("TextViewSoloSchoolNameTitle TextView \"달님어린이집\\n별빛반\"\n  TextViewSoloChildNameTitle TextView \"새싹\"", s[6]);
         }
 
         [Fact]

@@ -163,6 +163,10 @@ namespace IManager_Native.Droid.Parent_Activity
             {
                 ButtonAddChildParent.Visibility = ViewStates.Visible;
             }
+            else
+            {
+                ButtonAddChildParent.Visibility = ViewStates.Gone;
+            }
         }
 
         void ButtonPhoto_Click(object sender, EventArgs e)

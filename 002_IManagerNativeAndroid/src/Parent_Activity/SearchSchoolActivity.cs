@@ -156,7 +156,7 @@ namespace IManager_Native.Droid.Parent_Activity
             switch (v.Id)
             {
                 case Resource.Id.editTextSearchSchool:
-                    if (keyCode == Keycode.Enter && !string.IsNullOrEmpty(EditTextSchoolName.Text))
+                    if (keyCode == Keycode.Enter && e.Action == KeyEventActions.Down && !string.IsNullOrEmpty(EditTextSchoolName.Text))
                     {
                         EditTextInputManager.HideSoftInputFromWindow(EditTextSchoolName.WindowToken,
                            HideSoftInputFlags.None);
