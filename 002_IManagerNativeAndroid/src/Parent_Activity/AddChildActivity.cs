@@ -119,6 +119,10 @@ namespace IManager_Native.Droid.Parent_Activity
 
                     StartActivityForResult(intent, 0);
                 }
+                else
+                {
+                    IManagerApplication.RootApplication.ShowToast(this, SEnum.ErrorTypeToString(taskResult.Result));
+                }
             }
         }
 

@@ -259,6 +259,7 @@ namespace IManager_Native.Droid.Parent_Activity
         public async void UpdateString(string convertPhoto , string realImagePath)
         {
             IManagerApplication.RootApplication.ProgressStart(this, "정보를 업데이트 하고있어요");
+            string pictureUri = ListChildData[GetRecyclerViewPosition].ChildData.PictureUri;
             ListChildData[GetRecyclerViewPosition].ChildData.PictureUri = convertPhoto;
             PAS_UPDATE_CHILD_ACK taskResult = await Task.Run(() => UpdateChildInfo());
 
@@ -266,9 +267,13 @@ namespace IManager_Native.Droid.Parent_Activity
             {
                 ListChildData[GetRecyclerViewPosition].ChildData.PictureUri = taskResult.PictureUri;
                 ListChildData[GetRecyclerViewPosition].ImageRealPath = realImagePath;                               
+                IsUpdateMainData = true;
+            }
+            else
+            {
+                ListChildData[GetRecyclerViewPosition].ChildData.PictureUri = pictureUri;
             }
 
-            IsUpdateMainData = true;
             RecyclerViewChildAdapter.NotifyItemChanged(GetRecyclerViewPosition);
 
             IManagerApplication.RootApplication.progressOFF();
