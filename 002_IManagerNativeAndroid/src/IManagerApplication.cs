@@ -103,7 +103,11 @@ namespace IManager_Native.Droid
             try
             {
                 URL url = new URL(packet.ImageUri);
-                Android.Graphics.Bitmap bitmap = Android.Graphics.BitmapFactory.DecodeStream(url.OpenConnection().InputStream);
+                Android.Graphics.Bitmap bitmap;
+                using (var stream = url.OpenConnection().InputStream)
+                {
+                    bitmap = Android.Graphics.BitmapFactory.DecodeStream(stream);
+                }
                 if (bitmap != null)
                 {
                     style = new Android.Support.V4.App.NotificationCompat.BigPictureStyle();
@@ -143,7 +147,7 @@ namespace IManager_Native.Droid
             }
             catch (Exception e)
             {
-                Toast.MakeText(this, e.ToString(), ToastLength.Short).Show();
+                Android.Util.Log.Debug("", e.ToString());
             }
         }
 
@@ -153,7 +157,7 @@ namespace IManager_Native.Droid
             intent.AddFlags(ActivityFlags.ClearTop);
             intent.PutExtra("Push_ActivityName", "IntroActivity");
 
-            return PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.OneShot);
+            return PendingIntent.GetActivity(this, notificationId, intent, PendingIntentFlags.OneShot);
         }
     }
 }

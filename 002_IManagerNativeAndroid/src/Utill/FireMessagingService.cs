@@ -37,6 +37,7 @@ namespace IManager_Native.Droid.Utill
             }
             catch (Exception e)
             {
+                Log.Debug(TAG, e.ToString());
             }
         }
 
@@ -67,7 +68,7 @@ namespace IManager_Native.Droid.Utill
             }
             catch(Exception e)
             {
-
+                Log.Debug(TAG, e.ToString());
             }
         }
 
@@ -102,19 +103,20 @@ namespace IManager_Native.Droid.Utill
                         if (string.IsNullOrEmpty(packet.ImageUri) == false)
                         {
                             URL url = new URL(packet.ImageUri);
-                            bitmap = Android.Graphics.BitmapFactory.DecodeStream(url.OpenConnection().InputStream);
+                            using (var stream = url.OpenConnection().InputStream)
+                            {
+                                bitmap = Android.Graphics.BitmapFactory.DecodeStream(stream);
+                            }
                         }
                         var style = new Android.Support.V4.App.NotificationCompat.BigPictureStyle();
                         style.SetBigContentTitle(packet.Title);
                         style.SetSummaryText(packet.Body);
                         style.BigPicture(bitmap);
                         notificationBuilder.SetStyle(style);
-                        var notificationManager = (NotificationManager)this.GetSystemService(Context.NotificationService);
-                        notificationManager.Notify(0, notificationBuilder.Build());
-
-
                         Android.Support.V4.App.NotificationCompat.WearableExtender wearableExtender = new Android.Support.V4.App.NotificationCompat.WearableExtender();
                         notificationBuilder.Extend(wearableExtender);
+                        var notificationManager = (NotificationManager)this.GetSystemService(Context.NotificationService);
+                        notificationManager.Notify(0, notificationBuilder.Build());
                     }
                     else if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                     {
@@ -130,20 +132,21 @@ namespace IManager_Native.Droid.Utill
                         if (string.IsNullOrEmpty(packet.ImageUri) == false)
                         {
                             URL url = new URL(packet.ImageUri);
-                            bitmap = Android.Graphics.BitmapFactory.DecodeStream(url.OpenConnection().InputStream);
+                            using (var stream = url.OpenConnection().InputStream)
+                            {
+                                bitmap = Android.Graphics.BitmapFactory.DecodeStream(stream);
+                            }
                         }
                         var style = new Android.Support.V4.App.NotificationCompat.BigPictureStyle();
                         style.SetBigContentTitle(packet.Title);
                         style.SetSummaryText(packet.Body);
                         style.BigPicture(bitmap);
                         notificationBuilder.SetStyle(style);
+                        Android.Support.V4.App.NotificationCompat.WearableExtender wearableExtender = new Android.Support.V4.App.NotificationCompat.WearableExtender();
+                        notificationBuilder.Extend(wearableExtender);
 
                         var notificationManager = (NotificationManager)this.GetSystemService(Context.NotificationService);
                         notificationManager.Notify(0, notificationBuilder.Build());
-
-
-                        Android.Support.V4.App.NotificationCompat.WearableExtender wearableExtender = new Android.Support.V4.App.NotificationCompat.WearableExtender();
-                        notificationBuilder.Extend(wearableExtender);
                     }
                     else if (Build.VERSION.SdkInt < BuildVersionCodes.Lollipop)
                     {
@@ -161,7 +164,7 @@ namespace IManager_Native.Droid.Utill
                 }
                 catch (Exception e)
                 {
-                    Android.Widget.Toast.MakeText(this.BaseContext, e.ToString(), Android.Widget.ToastLength.Short).Show();
+                    Log.Debug(TAG, e.ToString());
                 }
             }
         }
@@ -219,14 +222,12 @@ namespace IManager_Native.Droid.Utill
 
                         notificationBuilder.SetStyle(style);
 
-
-                        var notificationManager = (NotificationManager)this.GetSystemService(Context.NotificationService);
-                        notificationManager.Notify(0, notificationBuilder.Build());
-
-
                         Android.Support.V4.App.NotificationCompat.WearableExtender wearableExtender = new Android.Support.V4.App.NotificationCompat.WearableExtender();
 
                         notificationBuilder.Extend(wearableExtender);
+
+                        var notificationManager = (NotificationManager)this.GetSystemService(Context.NotificationService);
+                        notificationManager.Notify(0, notificationBuilder.Build());
                     }
                     else if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                     {
@@ -264,14 +265,12 @@ namespace IManager_Native.Droid.Utill
 
                         notificationBuilder.SetStyle(style);
 
-
-                        var notificationManager = (NotificationManager)this.GetSystemService(Context.NotificationService);
-                        notificationManager.Notify(0, notificationBuilder.Build());
-
-
                         Android.Support.V4.App.NotificationCompat.WearableExtender wearableExtender = new Android.Support.V4.App.NotificationCompat.WearableExtender();
 
                         notificationBuilder.Extend(wearableExtender);
+
+                        var notificationManager = (NotificationManager)this.GetSystemService(Context.NotificationService);
+                        notificationManager.Notify(0, notificationBuilder.Build());
                     }
                     else if (Build.VERSION.SdkInt < BuildVersionCodes.Lollipop)
                     {
@@ -291,7 +290,7 @@ namespace IManager_Native.Droid.Utill
                 }
                 catch (Exception e)
                 {
-                    Android.Widget.Toast.MakeText(this.BaseContext, e.ToString(), Android.Widget.ToastLength.Short).Show();
+                    Log.Debug(TAG, e.ToString());
                 }
 
             }
