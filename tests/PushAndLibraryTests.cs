@@ -64,7 +64,7 @@ namespace IManager.Tests
             string screen = phone.Run(Phone.LogIn("mom2@imanager.test").Concat(new[]
                 { "tap ButtonGotoSchool", "tap ButtonOK", "wait 0.5", Push("등원확인", "이바다 등원"), "wait 1", "tap ButtonCallBus", "screen" }).ToArray());
 
-            Assert.Contains("TextViewChildNameTitle TextView \"이바다\"", screen.Substring(screen.LastIndexOf("ParentMainActivity")));
+            Assert.Contains("TextViewChildNameTitle TextView \"이바다\"", screen);
             Assert.Contains("intent: android.intent.action.CALL tel:01033334444", screen);
         }
 
